@@ -1,4 +1,4 @@
-using Ixtador.Framework.Native;
+using Gsi.Framework.Native;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
+using Gsi.Framework.Util;
 
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
@@ -16,24 +16,24 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
     public class EllipseEditingAction : ShapeEditingAction
     {
         #region Member Variables
-        private IxtadorEllipticalArc  editingEllipse;
+        private GsiEllipticalArc  editingEllipse;
         private EllipseEditingState editingState;
 
         private LengthGettingAction lengthGetting;
         private PointGettingAction pointGetting;
 
-        private IxtadorPoint movingStartedPoint;
-        private IxtadorPoint movingCurrentPoint;
+        private GsiPoint movingStartedPoint;
+        private GsiPoint movingCurrentPoint;
         #endregion
 
         #region Properties
-        public IxtadorEllipticalArc EditingEllipse
+        public GsiEllipticalArc EditingEllipse
         {
             get { return editingEllipse; }
             set { editingEllipse = value; }
         }
-        protected override IxtadorPoint RotationRefPoint => editingEllipse.BasePoint.ToIxtadorPoint().Clone();
-        public override IxtadorPoint RotationPoint => editingEllipse.BasePoint.ToIxtadorPoint().Clone();
+        protected override GsiPoint RotationRefPoint => editingEllipse.BasePoint.ToGsiPoint().Clone();
+        public override GsiPoint RotationPoint => editingEllipse.BasePoint.ToGsiPoint().Clone();
 
         public override bool ShapeRotatable => true;
         #endregion
@@ -48,7 +48,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             }                
             else if (this.lengthGetting.AcquiredLength > 0)
             {                
-                IxtadorShape clonedShape = editingEllipse.Clone();
+                GsiShape clonedShape = editingEllipse.Clone();
                 ActionToken token = this.IActionReceiver.UndoRedoStack.IssueNewToken(this.IActionReceiver.CanvasId, "Ellipse Property Change");
                 
                 // This is the absolute minor length (ratio × major), not a ratio. It is saved
@@ -130,7 +130,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             this.IActionReceiver.RemoveAction(this.pointGetting);
             // The clone is taken before the termination check. When termination occurred it is
             // simply discarded, and the shape is not changed.
-            IxtadorShape clonedShape = editingEllipse.Clone();
+            GsiShape clonedShape = editingEllipse.Clone();
 
             if (args.TerminationOccurred == false)
             {
@@ -161,7 +161,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float startAngle = this.editingEllipse.StartAngle;
             float sweepAngle = this.editingEllipse.SweepAngle;
             float axisAngle = this.editingEllipse.AxisAngle;            
-            IxtadorPoint center = this.editingEllipse.CenterPoint;
+            GsiPoint center = this.editingEllipse.CenterPoint;
             float major = this.editingEllipse.MajorLength;
             float minor = this.editingEllipse.RatioMinorMajor * this.editingEllipse.MajorLength;
 
@@ -172,19 +172,19 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             // The arrow tip is placed 1.8 hotspot sizes of arc length in from the start angle.
             float angle = EllipseUtil.FindAngleForArcLength(pixelSize * 1.8f, startAngle, sweepAngle, major, minor);                        
 
-            IxtadorPoint startPoint = EllipseUtil.FindPointOnEllipticalArc(angle, axisAngle, major, minor, center);
+            GsiPoint startPoint = EllipseUtil.FindPointOnEllipticalArc(angle, axisAngle, major, minor, center);
             // Two points an eighth of the sweep on either side of the tip give a chord. The
             // chord's direction is used as the tangent that orients the arrow.
-            IxtadorPoint startPoint2 = EllipseUtil.FindPointOnEllipticalArc(angle - sweepAngle / 8, axisAngle, major, minor, center);
-            IxtadorPoint startPoint3 = EllipseUtil.FindPointOnEllipticalArc(angle + sweepAngle / 8, axisAngle, major, minor, center);
+            GsiPoint startPoint2 = EllipseUtil.FindPointOnEllipticalArc(angle - sweepAngle / 8, axisAngle, major, minor, center);
+            GsiPoint startPoint3 = EllipseUtil.FindPointOnEllipticalArc(angle + sweepAngle / 8, axisAngle, major, minor, center);
             
             float radianAngle = PointUtil.DirectionAngleTo(startPoint2.X, startPoint2.Y, startPoint3);
                         
             // The wings are built pointing along +X, one pixelSize behind the tip and half a
             // pixelSize to either side. They are then rotated about the tip by the tangent angle.
-            IxtadorPoint arrowPoint1 = new IxtadorPoint(startPoint.X - (pixelSize), startPoint.Y + (pixelSize / 2));
+            GsiPoint arrowPoint1 = new GsiPoint(startPoint.X - (pixelSize), startPoint.Y + (pixelSize / 2));
             arrowPoint1.Rotate(radianAngle, startPoint);
-            IxtadorPoint arrowPoint2 = new IxtadorPoint(startPoint.X - (pixelSize), startPoint.Y - (pixelSize / 2));
+            GsiPoint arrowPoint2 = new GsiPoint(startPoint.X - (pixelSize), startPoint.Y - (pixelSize / 2));
             arrowPoint2.Rotate(radianAngle, startPoint);
 
             graphics.SetDrawingColor(editableHsColor);
@@ -212,16 +212,16 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             // The four handle positions are the axis endpoints. Major points lie along axisAngle.
             // Minor points lie perpendicular to it: (−sin, cos) × minor and the opposite side.
-            var majorPoint = new IxtadorPoint(
+            var majorPoint = new GsiPoint(
                 (float)(center.X + major * Math.Cos((double)axisAngle)),
                 (float)(center.Y + major * Math.Sin((double)axisAngle)));
-            var minorPoint = new IxtadorPoint(
+            var minorPoint = new GsiPoint(
                 (float)(center.X - minor * Math.Sin((double)axisAngle)),
                 (float)(center.Y + minor * Math.Cos((double)axisAngle)));
-            var majorPoint2 = new IxtadorPoint(
+            var majorPoint2 = new GsiPoint(
                 (float)(center.X - major * Math.Cos((double)axisAngle)),
                 (float)(center.Y - major * Math.Sin((double)axisAngle)));
-            var minorPoint2 = new IxtadorPoint(
+            var minorPoint2 = new GsiPoint(
                 (float)(center.X + minor * Math.Sin((double)axisAngle)),
                 (float)(center.Y - minor * Math.Cos((double)axisAngle)));
 
@@ -246,7 +246,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         case EllipseEditingState.FourthQuadrant: movableMinor2 = true; break;
                     }
                 }
-                var temp = new IxtadorPoint();
+                var temp = new GsiPoint();
                 // A selected centre takes priority. The axis handles are then ignored even if they
                 // are also selected.
                 if (movableCenter)
@@ -261,7 +261,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         // The dragged handle is projected back onto its own axis line, so only the
                         // distance along that axis counts. Sideways motion does not rotate the
                         // ellipse.
-                        IxtadorPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, axisAngle, temp);
+                        GsiPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, axisAngle, temp);
                         editingEllipse.MajorLength = (float)Math.Abs(editingEllipse.CenterPoint.DistanceTo(movedPoint));
                         // minor was computed before MajorLength changed, so setting ratio = minor
                         // / newMajor keeps the minor axis length fixed.
@@ -270,7 +270,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     if (movableMinor)
                     {
                         temp.Copy(minorPoint.X + dx, minorPoint.Y + dy);
-                        IxtadorPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)(Math.PI / 2.0) + axisAngle, temp);
+                        GsiPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)(Math.PI / 2.0) + axisAngle, temp);
                         // This uses the current MajorLength. If a major handle was also moved in
                         // this call, the ratio is taken against the new major.
                         editingEllipse.RatioMinorMajor = (float)Math.Abs(editingEllipse.CenterPoint.DistanceTo(movedPoint)) / editingEllipse.MajorLength;
@@ -278,14 +278,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     if (movableMajor2)
                     {
                         temp.Copy(majorPoint2.X + dx, majorPoint2.Y + dy);
-                        IxtadorPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)Math.PI + axisAngle, temp);
+                        GsiPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)Math.PI + axisAngle, temp);
                         editingEllipse.MajorLength = (float)Math.Abs(editingEllipse.CenterPoint.DistanceTo(movedPoint));
                         editingEllipse.RatioMinorMajor = minor / editingEllipse.MajorLength;
                     }
                     if (movableMinor2)
                     {
                         temp.Copy(minorPoint2.X + dx, minorPoint2.Y + dy);
-                        IxtadorPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)(Math.PI * 3.0 / 2.0) + axisAngle, temp);
+                        GsiPoint movedPoint = PointUtil.ProjectedPointOnGivenLine(center, (float)(Math.PI * 3.0 / 2.0) + axisAngle, temp);
                         editingEllipse.RatioMinorMajor = (float)Math.Abs(editingEllipse.CenterPoint.DistanceTo(movedPoint)) / editingEllipse.MajorLength;
                     }
                 }
@@ -311,7 +311,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         public override void MoveSelectedHotspots(float dx, float dy, IList<ICommand> undoCommands)
         {
-            IxtadorShape clonedShape = editingEllipse.Clone();
+            GsiShape clonedShape = editingEllipse.Clone();
             if (this.MoveHotsSpots(dx, dy))
             {
                 ICommand shapeCloned = CreateShapePropertyChangedCmd(clonedShape, this.editingEllipse);
@@ -337,14 +337,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             if (this.IsShapeEditable(this.editingEllipse))
             {
                 float axisAngle = this.editingEllipse.AxisAngle;
-                IxtadorPoint center = this.editingEllipse.CenterPoint;
+                GsiPoint center = this.editingEllipse.CenterPoint;
                 float major = this.editingEllipse.MajorLength;
                 float minor = this.editingEllipse.RatioMinorMajor * this.editingEllipse.MajorLength;
 
-                IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-                IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-                IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-                IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+                GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+                GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+                GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+                GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
                 if (OnHotspot(x, y, majorPoint))
                 {
@@ -398,14 +398,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             if (this.IsShapeEditable(editingEllipse))
             {
                 float axisAngle = this.editingEllipse.AxisAngle;
-                IxtadorPoint center = this.editingEllipse.CenterPoint;
+                GsiPoint center = this.editingEllipse.CenterPoint;
                 float major = this.editingEllipse.MajorLength;
                 float minor = this.editingEllipse.RatioMinorMajor * this.editingEllipse.MajorLength;
 
-                IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-                IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-                IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-                IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+                GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+                GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+                GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+                GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
                 if (this.SelectedHotspots.Count == 0)
                 {
@@ -491,14 +491,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float pixelSize = this.IActionReceiver.DistanceToReal(this.IActionReceiver.Environment.HotspotPixelSize);
 
             float axisAngle = this.editingEllipse.AxisAngle;
-            IxtadorPoint center = this.editingEllipse.CenterPoint;
+            GsiPoint center = this.editingEllipse.CenterPoint;
             float major = this.editingEllipse.MajorLength;
             float minor = this.editingEllipse.RatioMinorMajor * this.editingEllipse.MajorLength;
 
-            IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-            IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
             EllipseEditingState hotspotSelected = EllipseEditingState.None;
             for (int i = 0; i < this.SelectedHotspots.Count; i++)
@@ -548,16 +548,16 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             var cx = center.X;
             var cy = center.Y;
-            var majorPoint = new IxtadorPoint(
+            var majorPoint = new GsiPoint(
                 (float)(center.X + major * Math.Cos((double)axisAngle)),
                 (float)(center.Y + major * Math.Sin((double)axisAngle)));
-            var minorPoint = new IxtadorPoint(
+            var minorPoint = new GsiPoint(
                 (float)(center.X - minor * Math.Sin((double)axisAngle)),
                 (float)(center.Y + minor * Math.Cos((double)axisAngle)));
-            var majorPoint2 = new IxtadorPoint(
+            var majorPoint2 = new GsiPoint(
                 (float)(center.X - major * Math.Cos((double)axisAngle)),
                 (float)(center.Y - major * Math.Sin((double)axisAngle)));
-            var minorPoint2 = new IxtadorPoint(
+            var minorPoint2 = new GsiPoint(
                 (float)(center.X + minor * Math.Sin((double)axisAngle)),
                 (float)(center.Y - minor * Math.Cos((double)axisAngle)));
 
@@ -581,8 +581,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             }
             else
             {
-                IxtadorPoint cur = new IxtadorPoint();
-                IxtadorPoint temp = new IxtadorPoint();
+                GsiPoint cur = new GsiPoint();
+                GsiPoint temp = new GsiPoint();
 
                 // The switch matches the whole combined value. If more than one hotspot bit is
                 // set, no case matches, and the arc is drawn with its stored size and centre.
@@ -637,7 +637,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         {
             // A point counts as on the shape within half the selection pixel distance of the
             // outline, converted to drawing units.
-            if (this.editingEllipse.ShortestDistanceFromPoint(new IxtadorPoint(x, y)) <= this.IActionReceiver.DistanceToReal(this.IActionReceiver.Environment.SelectionPixelDistance / 2.0f))
+            if (this.editingEllipse.ShortestDistanceFromPoint(new GsiPoint(x, y)) <= this.IActionReceiver.DistanceToReal(this.IActionReceiver.Environment.SelectionPixelDistance / 2.0f))
             {
                 return true;
             }
@@ -651,14 +651,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             bool onHotspot = false;
 
             float axisAngle = editingEllipse.AxisAngle;
-            IxtadorPoint center = editingEllipse.CenterPoint;
+            GsiPoint center = editingEllipse.CenterPoint;
             float major = editingEllipse.MajorLength;
             float minor = editingEllipse.RatioMinorMajor * editingEllipse.MajorLength;
 
-            IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-            IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
             if (OnHotspot(x, y, majorPoint))
             {
@@ -692,7 +692,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         {
             if (IsShapeEditable(editingEllipse))
             {
-                IxtadorShape clonedShape = editingEllipse.Clone();
+                GsiShape clonedShape = editingEllipse.Clone();
                 this.editingEllipse.Move(dx, dy);
                 ICommand shapeCloned = CreateShapePropertyChangedCmd(clonedShape, this.editingEllipse);
                 undoCommands.Add(shapeCloned);
@@ -722,7 +722,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
            
             this.editingState = EllipseEditingState.JustFinished;
             ActionToken token = this.IActionReceiver.UndoRedoStack.IssueNewToken(this.IActionReceiver.CanvasId, "Shape Rotation");
-            IxtadorShape clonedShape = this.editingEllipse.Clone();            
+            GsiShape clonedShape = this.editingEllipse.Clone();            
 
             // RotationRefPoint returns a fresh clone each time, so rotating the ellipse cannot
             // change the reference point while it is in use.
@@ -737,7 +737,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             this.IActionReceiver.UndoRedoStack.ReturnToken(token);
         }
 
-        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, IxtadorPoint rotationRefPoint)
+        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, GsiPoint rotationRefPoint)
         {
             int editingShapeColor = this.IActionReceiver.Environment.EditingShapeColor;
            
@@ -765,11 +765,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// Undoable rotation about any point. ShapeRotatable is always true here, so only
         /// editability decides.
         /// </summary>
-        public override void RotateShape(float rotationAngle, IxtadorPoint rotationRefPoint, IList<ICommand> undoCommands)
+        public override void RotateShape(float rotationAngle, GsiPoint rotationRefPoint, IList<ICommand> undoCommands)
         {
             if (this.IsShapeEditable(this.editingEllipse) && this.ShapeRotatable)
             {
-                IxtadorShape clonedShape = this.editingEllipse.Clone();             
+                GsiShape clonedShape = this.editingEllipse.Clone();             
                 this.editingEllipse.Rotate(rotationAngle, rotationRefPoint);
                 ICommand shapeCloned = CreateShapePropertyChangedCmd(clonedShape, this.editingEllipse);
                 undoCommands.Add(shapeCloned);
@@ -792,17 +792,17 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float pixelSize = this.IActionReceiver.DistanceToReal(this.IActionReceiver.Environment.HotspotPixelSize);
 
             float axisAngle = editingEllipse.AxisAngle;
-            IxtadorPoint center = editingEllipse.CenterPoint;
+            GsiPoint center = editingEllipse.CenterPoint;
             float major = editingEllipse.MajorLength;
             float minor = editingEllipse.RatioMinorMajor * editingEllipse.MajorLength;
 
             float cx = center.X;
             float cy = center.Y;
 
-            IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-            IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-            IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+            GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+            GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
             if (this.editingState == EllipseEditingState.None || this.editingState == EllipseEditingState.JustFinished)
             {
@@ -937,14 +937,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 {
                     
                     float axisAngle = this.editingEllipse.AxisAngle;
-                    IxtadorPoint center = this.editingEllipse.CenterPoint;
+                    GsiPoint center = this.editingEllipse.CenterPoint;
                     float major = this.editingEllipse.MajorLength;
                     float minor = this.editingEllipse.RatioMinorMajor * this.editingEllipse.MajorLength;
 
-                    IxtadorPoint majorPoint = new IxtadorPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
-                    IxtadorPoint minorPoint = new IxtadorPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
-                    IxtadorPoint majorPoint2 = new IxtadorPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
-                    IxtadorPoint minorPoint2 = new IxtadorPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
+                    GsiPoint majorPoint = new GsiPoint((float)(center.X + major * Math.Cos(axisAngle)), (float)(center.Y + major * Math.Sin(axisAngle)));
+                    GsiPoint minorPoint = new GsiPoint((float)(center.X - minor * Math.Sin(axisAngle)), (float)(center.Y + minor * Math.Cos(axisAngle)));
+                    GsiPoint majorPoint2 = new GsiPoint((float)(center.X - major * Math.Cos(axisAngle)), (float)(center.Y - major * Math.Sin(axisAngle)));
+                    GsiPoint minorPoint2 = new GsiPoint((float)(center.X + minor * Math.Sin(axisAngle)), (float)(center.Y - minor * Math.Cos(axisAngle)));
 
                     if (this.CanRotate(mouseEventArgs))
                     {
@@ -1002,15 +1002,15 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
                         // The centre drag also records the mouse positions, because Draw previews
                         // it with the same offset used for Moving.
-                        movingStartedPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                        movingCurrentPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingStartedPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                     }
                     else if (((Control.ModifierKeys & Keys.Shift) == 0) && OnShape(mouseEventArgs.X, mouseEventArgs.Y))
                     {
                         this.editingState = EllipseEditingState.Moving;
 
-                        movingStartedPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                        movingCurrentPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingStartedPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                     }
                     else
                     {
@@ -1076,7 +1076,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 // A zero-length drag adds no undo entry and calls no change notification.
                 if (dx != 0 || dy != 0)
                 {
-                    IxtadorShape clonedShape = editingEllipse.Clone();
+                    GsiShape clonedShape = editingEllipse.Clone();
                     ActionToken actToken = this.IActionReceiver.UndoRedoStack.IssueNewToken(this.IActionReceiver.CanvasId, "Ellipse Move");
                     this.EditingEllipse.Move(dx, dy);                  
                     this.IActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.Util;
-using Ixtador.Framework.UndoRedo;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.Util;
+using Gsi.Framework.UndoRedo;
 
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -18,14 +18,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
     {
         #region Private Fields
 
-        private IxtadorEllipticalArc editingEllipticalArc;
+        private GsiEllipticalArc editingEllipticalArc;
         private EllipticalArcEditingState editingState;
         private LengthGettingAction lengthGetting;
         private AngleGettingAction angleGetting;
         private PointGettingAction pointGetting;
-        private IxtadorPoint movingStartedPoint;
-        private IxtadorPoint movingCurrentPoint;
-        private IxtadorPoint ending;
+        private GsiPoint movingStartedPoint;
+        private GsiPoint movingCurrentPoint;
+        private GsiPoint ending;
 
         #endregion
 
@@ -41,7 +41,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
         #region Public Properties
 
-        public IxtadorEllipticalArc EditingEllipticalArc
+        public GsiEllipticalArc EditingEllipticalArc
         {
             get
             {
@@ -59,19 +59,19 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// Returns a copy of the base point, so callers cannot move the arc's base point through
         /// it.
         /// </summary>
-        protected override IxtadorPoint RotationRefPoint
+        protected override GsiPoint RotationRefPoint
         {
             get
             {
-                return editingEllipticalArc.BasePoint.ToIxtadorPoint().Clone();
+                return editingEllipticalArc.BasePoint.ToGsiPoint().Clone();
             }
         }
 
-        public override IxtadorPoint RotationPoint
+        public override GsiPoint RotationPoint
         {
             get
             {
-                return editingEllipticalArc.BasePoint.ToIxtadorPoint().Clone();
+                return editingEllipticalArc.BasePoint.ToGsiPoint().Clone();
             }
         }
 
@@ -97,7 +97,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             // The backup is taken before any property change so the undo command restores the
             // pre-edit arc.
-            IxtadorShape undoBackup = editingEllipticalArc.Clone();
+            GsiShape undoBackup = editingEllipticalArc.Clone();
 
             // A terminated entry, for example via Escape, changes nothing and leaves the state to
             // whoever terminated it.
@@ -260,7 +260,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             // Cloned before the terminated check so any recorded change restores the arc as it was
             // before this entry.
-            IxtadorShape undoBackup = editingEllipticalArc.Clone();
+            GsiShape undoBackup = editingEllipticalArc.Clone();
 
             if (args.TerminationOccurred)
             {
@@ -411,7 +411,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 }
                 else
                 {
-                    IxtadorPoint center = editingEllipticalArc.CenterPoint;
+                    GsiPoint center = editingEllipticalArc.CenterPoint;
 
                     // Angle getting again, because the editing was refused
                     angleGetting = IActionReceiver.CreateAngleGettingAction();
@@ -421,7 +421,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     // angle a direction measured from the +X axis.
                     angleGetting.Initialize(
                         IActionReceiver,
-                        center, new IxtadorPoint(center.X + 1.0f, center.Y));
+                        center, new GsiPoint(center.X + 1.0f, center.Y));
                 }
             }
         }
@@ -436,7 +436,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             //This is necessary to to the same as the base ShapeEditingAction,
             //since after the editing the client dirty flag should be set.
-            IxtadorShape undoBackup = ((IxtadorShape)editingEllipticalArc).Clone();
+            GsiShape undoBackup = ((GsiShape)editingEllipticalArc).Clone();
 
             if (!args.TerminationOccurred)
             {
@@ -617,23 +617,23 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float startAngle = this.editingEllipticalArc.StartAngle;
             float sweepAngle = this.editingEllipticalArc.SweepAngle;
             float axisAngle = this.editingEllipticalArc.AxisAngle;
-            IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+            GsiPoint center = this.editingEllipticalArc.CenterPoint;
             float majorLength = this.editingEllipticalArc.MajorLength;
             float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
 
             // The handles sit at the ends of the axes: p1 at +major along the axis, p2 at +minor
             // perpendicular to it, p3 and p4 opposite these. With centre (0,0), major 10, minor 5
             // and axis 0, they are (10,0), (0,5), (-10,0) and (0,-5).
-            IxtadorPoint p1 = new IxtadorPoint(
+            GsiPoint p1 = new GsiPoint(
                 (float)(center.X + majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p2 = new IxtadorPoint(
+            GsiPoint p2 = new GsiPoint(
                 (float)(center.X - minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-            IxtadorPoint p3 = new IxtadorPoint(
+            GsiPoint p3 = new GsiPoint(
                 (float)(center.X - majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p4 = new IxtadorPoint(
+            GsiPoint p4 = new GsiPoint(
                 (float)(center.X + minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -647,8 +647,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
             double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                     + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-            IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-            IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+            GsiPoint start = new GsiPoint((float)sx, (float)sy);
+            GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
             int drawColor = editingState == EllipticalArcEditingState.FirstQuadrant ?
                 selectedHotspotColor : hotspotColor;
@@ -751,7 +751,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 float startAngle = this.editingEllipticalArc.StartAngle;
                 float sweepAngle = this.editingEllipticalArc.SweepAngle;
                 float axisAngle = this.editingEllipticalArc.AxisAngle;
-                IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+                GsiPoint center = this.editingEllipticalArc.CenterPoint;
                 float majorLength = this.editingEllipticalArc.MajorLength;
                 float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
                 float cx = center.X;
@@ -777,19 +777,19 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 }
                 else
                 {
-                    IxtadorPoint movedPoint = new IxtadorPoint();
-                    IxtadorPoint project;
+                    GsiPoint movedPoint = new GsiPoint();
+                    GsiPoint project;
 
-                    IxtadorPoint p1 = new IxtadorPoint(
+                    GsiPoint p1 = new GsiPoint(
                         (float)(center.X + majorLength * Math.Cos(axisAngle)),
                         (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-                    IxtadorPoint p2 = new IxtadorPoint(
+                    GsiPoint p2 = new GsiPoint(
                         (float)(center.X - minorLength * Math.Sin(axisAngle)),
                         (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-                    IxtadorPoint p3 = new IxtadorPoint(
+                    GsiPoint p3 = new GsiPoint(
                         (float)(center.X - majorLength * Math.Cos(axisAngle)),
                         (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-                    IxtadorPoint p4 = new IxtadorPoint(
+                    GsiPoint p4 = new GsiPoint(
                         (float)(center.X + minorLength * Math.Sin(axisAngle)),
                         (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -801,8 +801,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                             - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
                     double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                             + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-                    IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-                    IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+                    GsiPoint start = new GsiPoint((float)sx, (float)sy);
+                    GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
                     if ((selectedHotspot ^ EllipticalArcEditingState.FirstQuadrant) == 0)
                     {
@@ -857,7 +857,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
                         // EditStartAngle reads the fixed end point from this field, so it must
                         // hold the current end before the call.
-                        ending = new IxtadorPoint();
+                        ending = new GsiPoint();
                         ending.Copy(end);
 
                         // The result flag is ignored here. On a zero sweep, startAngle and
@@ -966,7 +966,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
         public override void MoveSelectedHotspots(float dx, float dy, IList<ICommand> undoCommands)
         {
-            IxtadorShape undoBackup = editingEllipticalArc.Clone();
+            GsiShape undoBackup = editingEllipticalArc.Clone();
             if (MoveHotsSpots(dx, dy))
             {
                 ICommand cmd = CreateShapePropertyChangedCmd(undoBackup, editingEllipticalArc);
@@ -995,20 +995,20 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 float startAngle = this.editingEllipticalArc.StartAngle;
                 float sweepAngle = this.editingEllipticalArc.SweepAngle;
                 float axisAngle = this.editingEllipticalArc.AxisAngle;
-                IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+                GsiPoint center = this.editingEllipticalArc.CenterPoint;
                 float majorLength = this.editingEllipticalArc.MajorLength;
                 float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
 
-                IxtadorPoint p1 = new IxtadorPoint(
+                GsiPoint p1 = new GsiPoint(
                     (float)(center.X + majorLength * Math.Cos(axisAngle)),
                     (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-                IxtadorPoint p2 = new IxtadorPoint(
+                GsiPoint p2 = new GsiPoint(
                     (float)(center.X - minorLength * Math.Sin(axisAngle)),
                     (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-                IxtadorPoint p3 = new IxtadorPoint(
+                GsiPoint p3 = new GsiPoint(
                     (float)(center.X - majorLength * Math.Cos(axisAngle)),
                     (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-                IxtadorPoint p4 = new IxtadorPoint(
+                GsiPoint p4 = new GsiPoint(
                     (float)(center.X + minorLength * Math.Sin(axisAngle)),
                     (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -1020,8 +1020,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
                 double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                         + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-                IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-                IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+                GsiPoint start = new GsiPoint((float)sx, (float)sy);
+                GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
                 if (OnHotspot(x, y, p1))
                 {
@@ -1093,20 +1093,20 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 float startAngle = this.editingEllipticalArc.StartAngle;
                 float sweepAngle = this.editingEllipticalArc.SweepAngle;
                 float axisAngle = this.editingEllipticalArc.AxisAngle;
-                IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+                GsiPoint center = this.editingEllipticalArc.CenterPoint;
                 float majorLength = this.editingEllipticalArc.MajorLength;
                 float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
 
-                IxtadorPoint p1 = new IxtadorPoint(
+                GsiPoint p1 = new GsiPoint(
                     (float)(center.X + majorLength * Math.Cos(axisAngle)),
                     (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-                IxtadorPoint p2 = new IxtadorPoint(
+                GsiPoint p2 = new GsiPoint(
                     (float)(center.X - minorLength * Math.Sin(axisAngle)),
                     (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-                IxtadorPoint p3 = new IxtadorPoint(
+                GsiPoint p3 = new GsiPoint(
                     (float)(center.X - majorLength * Math.Cos(axisAngle)),
                     (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-                IxtadorPoint p4 = new IxtadorPoint(
+                GsiPoint p4 = new GsiPoint(
                     (float)(center.X + minorLength * Math.Sin(axisAngle)),
                     (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -1118,8 +1118,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
                 double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                         + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-                IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-                IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+                GsiPoint start = new GsiPoint((float)sx, (float)sy);
+                GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
                 // If there is no selected hotspot, add the one under the mouse
                 if (SelectedHotspots.Count == 0)
@@ -1237,21 +1237,21 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float startAngle = this.editingEllipticalArc.StartAngle;
             float sweepAngle = this.editingEllipticalArc.SweepAngle;
             float axisAngle = this.editingEllipticalArc.AxisAngle;
-            IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+            GsiPoint center = this.editingEllipticalArc.CenterPoint;
             float majorLength = this.editingEllipticalArc.MajorLength;
             float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
             float arrowAngle = 0.0f;
 
-            IxtadorPoint p1 = new IxtadorPoint(
+            GsiPoint p1 = new GsiPoint(
                 (float)(center.X + majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p2 = new IxtadorPoint(
+            GsiPoint p2 = new GsiPoint(
                 (float)(center.X - minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-            IxtadorPoint p3 = new IxtadorPoint(
+            GsiPoint p3 = new GsiPoint(
                 (float)(center.X - majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p4 = new IxtadorPoint(
+            GsiPoint p4 = new GsiPoint(
                 (float)(center.X + minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -1263,8 +1263,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
             double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                     + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-            IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-            IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+            GsiPoint start = new GsiPoint((float)sx, (float)sy);
+            GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
             EllipticalArcEditingState selectedHotspot = EllipticalArcEditingState.None;
             for (int s = 0; s < SelectedHotspots.Count; s++)
@@ -1321,7 +1321,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize);
 
             float axisAngle = this.editingEllipticalArc.AxisAngle;
-            IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+            GsiPoint center = this.editingEllipticalArc.CenterPoint;
             float majorLength = this.editingEllipticalArc.MajorLength;
             float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
             float startAngle = this.editingEllipticalArc.StartAngle;
@@ -1329,16 +1329,16 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             float centerX = center.X;
             float centerY = center.Y;
-            IxtadorPoint p1 = new IxtadorPoint(
+            GsiPoint p1 = new GsiPoint(
                 (float)(center.X + majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p2 = new IxtadorPoint(
+            GsiPoint p2 = new GsiPoint(
                 (float)(center.X - minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-            IxtadorPoint p3 = new IxtadorPoint(
+            GsiPoint p3 = new GsiPoint(
                 (float)(center.X - majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p4 = new IxtadorPoint(
+            GsiPoint p4 = new GsiPoint(
                 (float)(center.X + minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y - minorLength * Math.Cos(axisAngle)));
 
@@ -1350,8 +1350,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
             double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                     + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-            IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-            IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+            GsiPoint start = new GsiPoint((float)sx, (float)sy);
+            GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
             EllipticalArcEditingState selectedHotspot = EllipticalArcEditingState.None;
             for (int s = 0; s < SelectedHotspots.Count; s++)
@@ -1387,8 +1387,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 else
                 if((selectedHotspot ^ EllipticalArcEditingState.FirstQuadrant) == 0)
                 {
-                    IxtadorPoint movedPoint = new IxtadorPoint();
-                    IxtadorPoint project;
+                    GsiPoint movedPoint = new GsiPoint();
+                    GsiPoint project;
 
                     movedPoint.Copy(p1.X + dx, p1.Y + dy);
                     project = PointUtil.ProjectedPointOnGivenLine(center, axisAngle, movedPoint);
@@ -1400,8 +1400,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 else
                 if((selectedHotspot ^ EllipticalArcEditingState.SecondQuadrant) == 0)
                 {
-                    IxtadorPoint movedPoint = new IxtadorPoint();
-                    IxtadorPoint project;
+                    GsiPoint movedPoint = new GsiPoint();
+                    GsiPoint project;
 
                     movedPoint.Copy(p2.X + dx, p2.Y + dy);
                     project = PointUtil.ProjectedPointOnGivenLine(center, (float)(Math.PI / 2.0) + axisAngle, movedPoint);
@@ -1411,8 +1411,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 else
                 if((selectedHotspot ^ EllipticalArcEditingState.ThirdQuadrant) == 0)
                 {
-                    IxtadorPoint movedPoint = new IxtadorPoint();
-                    IxtadorPoint project;
+                    GsiPoint movedPoint = new GsiPoint();
+                    GsiPoint project;
 
                     movedPoint.Copy(p3.X + dx, p3.Y + dy);
                     project = PointUtil.ProjectedPointOnGivenLine(center, (float)Math.PI + axisAngle, movedPoint);
@@ -1422,8 +1422,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 else
                 if((selectedHotspot ^ EllipticalArcEditingState.FourthQuadrant) == 0)
                 {
-                    IxtadorPoint movedPoint = new IxtadorPoint();
-                    IxtadorPoint project;
+                    GsiPoint movedPoint = new GsiPoint();
+                    GsiPoint project;
                     movedPoint.Copy(p4.X + dx, p4.Y + dy);
                     project = PointUtil.ProjectedPointOnGivenLine(center, (float)Math.PI * 1.5f + axisAngle, movedPoint);
 
@@ -1437,7 +1437,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
                     // EditStartAngle reads the fixed end from this field, so it is refreshed from
                     // the current end point first.
-                    ending = new IxtadorPoint();
+                    ending = new GsiPoint();
                     ending.Copy(end);
 
                     EditStartAngle(resultAngle, ref startAngle, ref sweepAngle, ref axisAngle);
@@ -1546,7 +1546,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         public override bool OnShape(float x, float y)
         {
             bool retValue = false;
-            IxtadorPoint point = new IxtadorPoint(x, y);
+            GsiPoint point = new GsiPoint(x, y);
             if (editingEllipticalArc.ShortestDistanceFromPoint(point) <=
                 IActionReceiver.DistanceToReal(IActionReceiver.Environment.SelectionPixelDistance / 2.0f))
             {
@@ -1565,20 +1565,20 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float axisAngle = this.editingEllipticalArc.AxisAngle;
             float startAngle = this.editingEllipticalArc.StartAngle;
             float sweepAngle = this.editingEllipticalArc.SweepAngle;
-            IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+            GsiPoint center = this.editingEllipticalArc.CenterPoint;
             float majorLength = this.editingEllipticalArc.MajorLength;
             float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
 
-            IxtadorPoint p1 = new IxtadorPoint(
+            GsiPoint p1 = new GsiPoint(
                 (float)(center.X + majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p2 = new IxtadorPoint(
+            GsiPoint p2 = new GsiPoint(
                 (float)(center.X - minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-            IxtadorPoint p3 = new IxtadorPoint(
+            GsiPoint p3 = new GsiPoint(
                 (float)(center.X - majorLength * Math.Cos(axisAngle)),
                 (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-            IxtadorPoint p4 = new IxtadorPoint(
+            GsiPoint p4 = new GsiPoint(
                 (float)(center.X + minorLength * Math.Sin(axisAngle)),
                 (float)(center.Y - minorLength * Math.Cos(axisAngle)));
             double sx = center.X + majorLength * Math.Cos(startAngle) * Math.Cos(axisAngle)
@@ -1589,8 +1589,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
             double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                     + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-            IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-            IxtadorPoint end = new IxtadorPoint((float)ex, (float)ey);
+            GsiPoint start = new GsiPoint((float)sx, (float)sy);
+            GsiPoint end = new GsiPoint((float)ex, (float)ey);
 
             if (OnHotspot(x, y, p1))
             {
@@ -1639,7 +1639,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             {
                 // This is necessary to make the same as the base ShapeEditingAction,
                 // since after the editing the client dirty flag should be set.
-                IxtadorShape undoBackup = editingEllipticalArc.Clone();
+                GsiShape undoBackup = editingEllipticalArc.Clone();
                 editingEllipticalArc.Move(dx, dy);
 
                 ICommand shapeSizeChangedCmd =
@@ -1673,7 +1673,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     IActionReceiver.CanvasId,
                     "Shape Rotation");
             // The backup must be taken before Rotate mutates the arc.
-            IxtadorShape undoBackup = editingEllipticalArc.Clone();
+            GsiShape undoBackup = editingEllipticalArc.Clone();
             editingEllipticalArc.Rotate(rotationAngle, RotationRefPoint);
 
             IActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
@@ -1693,7 +1693,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// The start and sweep stay in the arc's own frame. Centre (2,0) rotated by π/2 about (0,0)
         /// lands at (0,2).
         /// </summary>
-        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, IxtadorPoint rotationRefPoint)
+        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, GsiPoint rotationRefPoint)
         {
             int color = IActionReceiver.Environment.EditingShapeColor;
             float cosine = (float)Math.Cos(rotationAngle);
@@ -1716,13 +1716,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                                        editingEllipticalArc.SweepAngle);
         }
 
-        public override void RotateShape(float rotationAngle, IxtadorPoint rotationRefPoint, IList<ICommand> undoCommands)
+        public override void RotateShape(float rotationAngle, GsiPoint rotationRefPoint, IList<ICommand> undoCommands)
         {
             if (IsShapeEditable(editingEllipticalArc) && ShapeRotatable)
             {
                 // This is necessary to make the same as the base ShapeEditingAction,
                 // since after the editing the client dirty flag should be set.
-                IxtadorShape undoBackup = editingEllipticalArc.Clone();
+                GsiShape undoBackup = editingEllipticalArc.Clone();
                 editingEllipticalArc.Rotate(rotationAngle, rotationRefPoint);
 
                 ICommand shapeSizeChangedCmd =
@@ -1747,7 +1747,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             float startAngle = editingEllipticalArc.StartAngle;
             float sweepAngle = editingEllipticalArc.SweepAngle;
             float axisAngle = editingEllipticalArc.AxisAngle;
-            IxtadorPoint center = editingEllipticalArc.CenterPoint;
+            GsiPoint center = editingEllipticalArc.CenterPoint;
             float majorLength = editingEllipticalArc.MajorLength;
             float minorLength = editingEllipticalArc.RatioMinorMajor * majorLength;
 
@@ -1982,7 +1982,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             }
             // Reset on every press. The branches below refill it with the current end point before
             // any start-angle edit reads it.
-            ending = new IxtadorPoint();
+            ending = new GsiPoint();
 
             // When editing start and end angle by number pad, the mouse does not work
             if (editingState == EllipticalArcEditingState.StartAngle || editingState == EllipticalArcEditingState.EndAngle)
@@ -1998,20 +1998,20 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     float startAngle = this.editingEllipticalArc.StartAngle;
                     float sweepAngle = this.editingEllipticalArc.SweepAngle;
                     float axisAngle = this.editingEllipticalArc.AxisAngle;
-                    IxtadorPoint center = this.editingEllipticalArc.CenterPoint;
+                    GsiPoint center = this.editingEllipticalArc.CenterPoint;
                     float majorLength = this.editingEllipticalArc.MajorLength;
                     float minorLength = this.editingEllipticalArc.RatioMinorMajor * majorLength;
 
-                    IxtadorPoint p1 = new IxtadorPoint(
+                    GsiPoint p1 = new GsiPoint(
                         (float)(center.X + majorLength * Math.Cos(axisAngle)),
                         (float)(center.Y + majorLength * Math.Sin(axisAngle)));
-                    IxtadorPoint p2 = new IxtadorPoint(
+                    GsiPoint p2 = new GsiPoint(
                         (float)(center.X - minorLength * Math.Sin(axisAngle)),
                         (float)(center.Y + minorLength * Math.Cos(axisAngle)));
-                    IxtadorPoint p3 = new IxtadorPoint(
+                    GsiPoint p3 = new GsiPoint(
                         (float)(center.X - majorLength * Math.Cos(axisAngle)),
                         (float)(center.Y - majorLength * Math.Sin(axisAngle)));
-                    IxtadorPoint p4 = new IxtadorPoint(
+                    GsiPoint p4 = new GsiPoint(
                         (float)(center.X + minorLength * Math.Sin(axisAngle)),
                         (float)(center.Y - minorLength * Math.Cos(axisAngle)));
                     double sx = center.X + majorLength * Math.Cos(startAngle) * Math.Cos(axisAngle)
@@ -2022,8 +2022,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                             - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
                     double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle)
                             + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
-                    IxtadorPoint start = new IxtadorPoint((float)sx, (float)sy);
-                    IxtadorPoint end = ending = new IxtadorPoint((float)ex, (float)ey);
+                    GsiPoint start = new GsiPoint((float)sx, (float)sy);
+                    GsiPoint end = ending = new GsiPoint((float)ex, (float)ey);
 
                     // Rotation is checked first, then the angle arrows, the axis handles, the
                     // centre, and finally the curve body. Where hotspots overlap, the earlier test
@@ -2044,7 +2044,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         IActionReceiver.PushAction(angleGetting);
                         angleGetting.Initialize(
                             IActionReceiver, center,
-                            new IxtadorPoint(center.X + 1.0f, center.Y));
+                            new GsiPoint(center.X + 1.0f, center.Y));
                     }
                     else if (OnHotspot(mouseEventArgs.X, mouseEventArgs.Y, end))
                     {
@@ -2056,7 +2056,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         IActionReceiver.PushAction(angleGetting);
                         angleGetting.Initialize(
                             IActionReceiver, center,
-                            new IxtadorPoint(center.X + 1.0f, center.Y));
+                            new GsiPoint(center.X + 1.0f, center.Y));
                     }
                     else if (OnHotspot(mouseEventArgs.X, mouseEventArgs.Y, p1))
                     {
@@ -2124,8 +2124,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     } // End of Radius editing
                     else if (OnHotspot(mouseEventArgs.X, mouseEventArgs.Y, center))
                     {
-                        movingStartedPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                        movingCurrentPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingStartedPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
 
                         // The mouse cursor should follow the center point
                         IActionReceiver.SetCursorPosition(center.X, center.Y);
@@ -2143,8 +2143,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     {
                         editingState = EllipticalArcEditingState.Moving;
 
-                        movingStartedPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                        movingCurrentPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingStartedPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                     }
                     else
                     {
@@ -2209,7 +2209,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 if (dx != 0 || dy != 0)
                 {
                     // Backup editing shape and create undo command
-                    IxtadorShape undoBackup = editingEllipticalArc.Clone();
+                    GsiShape undoBackup = editingEllipticalArc.Clone();
 
                     ActionToken actionToken = IActionReceiver.UndoRedoStack.IssueNewToken(
                         IActionReceiver.CanvasId, "Elliptical Arc Move");

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -47,7 +47,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
         #region Private Variables
         //Line on editing
-        private IxtadorLine editingLine = null;
+        private GsiLine editingLine = null;
 
         //Editing status
         private LineEditingStatus editingStatus = LineEditingStatus.None;
@@ -56,13 +56,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         private PointGettingAction pointGetting = null;
 
         //Moving Status
-        private IxtadorPoint movingStartedPoint = null;
-        private IxtadorPoint movingCurrentPoint = null;
+        private GsiPoint movingStartedPoint = null;
+        private GsiPoint movingCurrentPoint = null;
         #endregion //Private Variables
 
         #region Public Fields
         /// <summary>Line that should be editable</summary>
-        public IxtadorLine EditingLine
+        public GsiLine EditingLine
         {
             get
             {
@@ -80,19 +80,19 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// Rotation pivots on the line's BasePoint. RotationCompleted uses this point to commit the
         /// rotation.
         /// </summary>
-        protected override IxtadorPoint RotationRefPoint
+        protected override GsiPoint RotationRefPoint
         {
             get
             {
-                return editingLine.BasePoint.ToIxtadorPoint();
+                return editingLine.BasePoint.ToGsiPoint();
             }
         }
 
-        public override IxtadorPoint RotationPoint
+        public override GsiPoint RotationPoint
         {
             get
             {
-                return editingLine.BasePoint.ToIxtadorPoint();
+                return editingLine.BasePoint.ToGsiPoint();
             }
         }
 
@@ -114,7 +114,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             IActionReceiver.RemoveAction(pointGetting);
 
             //Get a copy of line
-            IxtadorShape origLine = editingLine.Clone();
+            GsiShape origLine = editingLine.Clone();
 
             //Check whether action is suspended
             if (args.TerminationOccurred)
@@ -177,7 +177,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 // The line is translated so its midpoint lands on the acquired point. For start
                 // (0,0), end (10,4) and acquired (8,3): midpoint (5,2), dx 3, dy 1, new line
                 // (3,1)-(13,5).
-                IxtadorPoint midPoint = PointUtil.MidPoint(editingLine.StartPoint, editingLine.EndPoint);
+                GsiPoint midPoint = PointUtil.MidPoint(editingLine.StartPoint, editingLine.EndPoint);
 
                 float dx = pointGetting.AcquiredPoint.X - midPoint.X;
                 float dy = pointGetting.AcquiredPoint.Y - midPoint.Y;
@@ -225,7 +225,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 pointGetting_ActionCompleted);
             IActionReceiver.PushAction(pointGetting);
 
-            List<IxtadorPoint> pointSnapList = new List<IxtadorPoint>();
+            List<GsiPoint> pointSnapList = new List<GsiPoint>();
             // Clones are used, so the snap targets keep the positions from the start of the drag
             // even if the line's points change.
             pointSnapList.Add(EditingLine.StartPoint.Clone());
@@ -233,7 +233,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
             // The midpoint is averaged inline here; the result is the same position as the middle
             // hotspot.
-            var midPoint = new IxtadorPoint((EditingLine.StartPoint.X + EditingLine.EndPoint.X) / 2, (EditingLine.StartPoint.Y + EditingLine.EndPoint.Y) / 2);
+            var midPoint = new GsiPoint((EditingLine.StartPoint.X + EditingLine.EndPoint.X) / 2, (EditingLine.StartPoint.Y + EditingLine.EndPoint.Y) / 2);
             pointSnapList.Add(midPoint);
 
             pointGetting.Initialize(IActionReceiver, pointSnapList);
@@ -260,7 +260,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             bool edit1 = false;
             bool edit2 = false;
 
-            IxtadorShape origLine = editingLine.Clone();
+            GsiShape origLine = editingLine.Clone();
 
             for (int i = 0; i < SelectedHotspots.Count; i++)
             {
@@ -482,7 +482,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         {
             // The point counts as on the line within half the selection distance, converted from
             // pixels to real units. With a 10 px setting, the tolerance is 5 px either side.
-            return (editingLine.ShortestDistanceFromPoint(new IxtadorPoint(x, y))
+            return (editingLine.ShortestDistanceFromPoint(new GsiPoint(x, y))
                 <= IActionReceiver.DistanceToReal(IActionReceiver.Environment.SelectionPixelDistance) / 2.0f);
         }
 
@@ -521,7 +521,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             if (IsShapeEditable(editingLine))
             {
                 //Get original line
-                IxtadorShape origLine = editingLine.Clone();
+                GsiShape origLine = editingLine.Clone();
 
                 // Both endpoints move together. The snapshot is taken first, so the undo command
                 // holds the earlier position.
@@ -585,7 +585,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             IActionReceiver.UndoRedoStack.ReturnToken(token);
         }
 
-        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, IxtadorPoint rotationRefPoint)
+        public override void DrawRotation(IShapeDraw graphics, float rotationAngle, GsiPoint rotationRefPoint)
         {
             var shapeColor = IActionReceiver.Environment.EditingShapeColor;
 
@@ -615,14 +615,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             graphics.DrawLine(rotatedSx, rotatedSy, rotatedEx, rotatedEy);
         }
 
-        public override void RotateShape(float rotationAngle, IxtadorPoint rotationRefPoint
+        public override void RotateShape(float rotationAngle, GsiPoint rotationRefPoint
             , IList<ICommand> undoCommands)
         {
             // Nothing happens, and no undo command is added, when the line is not editable.
             if (IsShapeEditable(editingLine) && ShapeRotatable)
             {
                 //Get original shape
-                IxtadorShape origLine = editingLine.Clone();
+                GsiShape origLine = editingLine.Clone();
 
                 //Apply rotation to the shape
                 editingLine.Rotate(rotationAngle, rotationRefPoint);
@@ -828,8 +828,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         && OnShape(mouseEventArgs.X, mouseEventArgs.Y))
                     {
                         editingStatus = LineEditingStatus.Moving;
-                        movingStartedPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                        movingCurrentPoint = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingStartedPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                        movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                     }
                     else
                     {
@@ -911,7 +911,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         IActionReceiver.CanvasId, "Line Move");
 
                     //Get a copy of original line
-                    IxtadorShape origLine = editingLine.Clone();
+                    GsiShape origLine = editingLine.Clone();
 
                     editingLine.Move(xMovedPixel, yMovedPixel);
                     IActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Shapes;
+using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -16,8 +16,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
     public class RotationEditingAction : IAction
     {
         private IActionReceiver iActReceiver;
-        private IxtadorPoint referencePoint;
-        private IxtadorPoint rotationPoint;
+        private GsiPoint referencePoint;
+        private GsiPoint rotationPoint;
         private AngleGettingAction angleGetting;
         private float rotationAngle;
 
@@ -69,7 +69,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         {
         }
 
-        public RotationEditingAction(IxtadorPoint referencePoint, IxtadorPoint rotationPoint)
+        public RotationEditingAction(GsiPoint referencePoint, GsiPoint rotationPoint)
         {
             this.referencePoint = referencePoint;
             this.rotationPoint = rotationPoint;
@@ -101,7 +101,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             angleGetting = iActReceiver.CreateAngleGettingAction();
             iActReceiver.PushAction(angleGetting);
             // A 2D copy is handed to the child so it cannot alter this action's rotation point.
-            IxtadorPoint p2 = rotationPoint.Clone2D();
+            GsiPoint p2 = rotationPoint.Clone2D();
             angleGetting.ActionCompleted += new EventHandler<ActionResultEventArgs>(angleGetting_ActionCompleted);
             angleGetting.Initialize(iActReceiver, referencePoint, p2);
             angleGetting.ShowEndPointDirection = true;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -47,14 +47,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// Defaults describe a non-rotatable shape; subclasses that return true from ShapeRotatable
         /// must override both points.
         /// </summary>
-        protected virtual IxtadorPoint RotationRefPoint
+        protected virtual GsiPoint RotationRefPoint
         {
-            get { return new IxtadorPoint(); }
+            get { return new GsiPoint(); }
         }
 
-        public virtual IxtadorPoint RotationPoint
+        public virtual GsiPoint RotationPoint
         {
-            get { return new IxtadorPoint(); }
+            get { return new GsiPoint(); }
         }
 
         public virtual bool ShapeRotatable 
@@ -127,11 +127,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// change. Returns false for other keys, when editing is off, or when the shape or its
         /// layer is locked.
         /// </summary>
-        protected virtual bool Nudge(CanvasKeyEventArgs keyEventArgs, IxtadorShape shape)
+        protected virtual bool Nudge(CanvasKeyEventArgs keyEventArgs, GsiShape shape)
         {
             bool ret = false;
             ActionToken token = null;
-            IxtadorShape prevState = null;
+            GsiShape prevState = null;
             bool nudged = false;
             if (IActionReceiver.Environment.AllowEditing && !CanvasUtil.IsShapeIsLockedOrInLockedLayer(shape, iActionReceiver.Document))
             {
@@ -191,17 +191,17 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             return ret;
         }
 
-        protected bool IsShapeEditable(IxtadorShape shape)
+        protected bool IsShapeEditable(GsiShape shape)
         {
             if (!IActionReceiver.Environment.AllowEditing)
                 return false;
-            else if ((shape.ShapeFlag & IxtadorShapeFlag.Locked) > 0)
+            else if ((shape.ShapeFlag & GsiShapeFlag.Locked) > 0)
                 return false;
             else
             {
-                foreach (IxtadorLayer l in IActionReceiver.Document.LayerList)
+                foreach (GsiLayer l in IActionReceiver.Document.LayerList)
                 {
-                    if ((l.LayerFlag & IxtadorLayerFlag.Locked) > 0 && l.ShapeList.Contains(shape))
+                    if ((l.LayerFlag & GsiLayerFlag.Locked) > 0 && l.ShapeList.Contains(shape))
                         return false;
                 }
                 return true;
@@ -226,7 +226,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 float y = RotationPoint.Y;
 
                 float range = iActionReceiver.DistanceToReal(iActionReceiver.Environment.SelectionPixelDistance);
-                IxtadorPoint p = new IxtadorPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                GsiPoint p = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                 if (p.InsideThresholdBox(x, y, range))
                 {
                     // Clones are passed so the rotation action keeps fixed points even if the
@@ -302,11 +302,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         {
         }
 
-        public virtual void DrawRotation(IShapeDraw graphics, float rotationAngle, IxtadorPoint rotationRefPoint)
+        public virtual void DrawRotation(IShapeDraw graphics, float rotationAngle, GsiPoint rotationRefPoint)
         {
         }
 
-        public virtual void RotateShape(float rotationAngle, IxtadorPoint rotationRefPoint, IList<ICommand> undoCommands)
+        public virtual void RotateShape(float rotationAngle, GsiPoint rotationRefPoint, IList<ICommand> undoCommands)
         {
         }
 
@@ -345,7 +345,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         
         /// <summary>
         /// Hit test against a square whose half-side is half the hotspot size; edges are excluded
-        /// here but included by the IxtadorPoint overload.
+        /// here but included by the GsiPoint overload.
         /// </summary>
         protected bool OnHotspot(float x, float y, float hotspotX, float hotspotY)
         {
@@ -356,7 +356,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             return false;
         }
 
-        protected bool OnHotspot(float x, float y, IxtadorPoint hotspot)
+        protected bool OnHotspot(float x, float y, GsiPoint hotspot)
         {
             if (hotspot == null)
                 throw new ArgumentNullException("hotspot");
@@ -407,7 +407,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 selectedHotspots.Add(new HotspotDescription(hotspotId));
         }
 
-        protected ICommand CreateShapePropertyChangedCmd(IxtadorShape snapshotOfShapeBeforeChange, IxtadorShape changedShape)
+        protected ICommand CreateShapePropertyChangedCmd(GsiShape snapshotOfShapeBeforeChange, GsiShape changedShape)
         {
             CompositeIndex cindex = IActionReceiver.FindShapeIndex(changedShape);
             if (cindex == null)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Ixtador.Framework;
-using Ixtador.Framework.Shapes;
+using Gsi.Framework;
+using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -27,9 +27,9 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// between the two.
         /// </summary>
         private float acquiredAngle;
-        private IxtadorPoint refPoint;
-        private IxtadorPoint directionPoint;
-        private IxtadorPoint endPoint;
+        private GsiPoint refPoint;
+        private GsiPoint directionPoint;
+        private GsiPoint endPoint;
         private IActionReceiver iActReceiver;
         /// <summary>
         /// This tracks which child point-getting action is active. Terminate, the tooltip setters
@@ -147,9 +147,9 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         public AngleGettingAction()
         {
             currentState = AngleGettingStatus.None;
-            refPoint = new IxtadorPoint();
-            directionPoint = new IxtadorPoint();
-            endPoint = new IxtadorPoint();
+            refPoint = new GsiPoint();
+            directionPoint = new GsiPoint();
+            endPoint = new GsiPoint();
             angleShowRadiusInPixel = 100f;
         }
         #region helper functions
@@ -286,7 +286,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             {
                 // The previous end point and angle are saved so that a rejected click can restore
                 // them.
-                IxtadorPoint backup = endPoint.Clone();
+                GsiPoint backup = endPoint.Clone();
                 float AcquiredAngleBackup = acquiredAngle;
                 endPoint = endPointGetting.AcquiredPoint;
                 // angle1 is shifted into [0, 2π), and then angle2 is raised until it is not below
@@ -422,7 +422,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// direction to the end, in [0, 2π). For example, an end at 0 and a direction at π/2 give
         /// (2π + 0 − π/2) mod 2π = 3π/2.
         /// </summary>
-        private static float GetAngle(IxtadorPoint refPoint, IxtadorPoint directionPoint, IxtadorPoint endPoint)
+        private static float GetAngle(GsiPoint refPoint, GsiPoint directionPoint, GsiPoint endPoint)
         {
             double endPointAngle = System.Math.Atan2(endPoint.Y - refPoint.Y, endPoint.X - refPoint.X);
             double directionAngle = System.Math.Atan2(directionPoint.Y - refPoint.Y, directionPoint.X - refPoint.X);
@@ -458,7 +458,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                         graphics.DrawLine(refPoint.X, refPoint.Y, endPoint.X, endPoint.Y);
 
                     graphics.DisableDashMode();
-                    graphics.DrawBorder(angleTxtbox, IxtadorColor.Black);
+                    graphics.DrawBorder(angleTxtbox, GsiColor.Black);
                 }
             }
             else if (currentState == AngleGettingStatus.DirectionPoint)
@@ -513,7 +513,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             currentState = AngleGettingStatus.ReferencePoint;
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint)
         {
             if (actReceiver == null)
             {
@@ -536,7 +536,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             currentState = AngleGettingStatus.DirectionPoint;
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IxtadorPoint angleStartingDirectionPoint)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, GsiPoint angleStartingDirectionPoint)
         {
             if (actReceiver == null)
             {
@@ -563,7 +563,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             currentState = AngleGettingStatus.EndPoint;
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IxtadorPoint angleStartingDirectionPoint, EventHandler<AngleValidationEventArgs> validateAngle)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, GsiPoint angleStartingDirectionPoint, EventHandler<AngleValidationEventArgs> validateAngle)
         {
             if (actReceiver == null)
             {
@@ -590,7 +590,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             endPointGetting.ActionCompleted += new EventHandler<ActionResultEventArgs>(endPointGetting_ActionCompleted);
             currentState = AngleGettingStatus.EndPoint;
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IxtadorPoint angleStartingDirectionPoint, IxtadorPoint angleEndDirectionPoint,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, GsiPoint angleStartingDirectionPoint, GsiPoint angleEndDirectionPoint,
             EventHandler<AngleValidationEventArgs> validateAngle)
         {
             if (actReceiver == null)
@@ -623,7 +623,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             currentState = AngleGettingStatus.EndPoint;
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IxtadorPoint angleStartingDirectionPoint, float angleMinimumLimit, float angleMaximumLimit)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, GsiPoint angleStartingDirectionPoint, float angleMinimumLimit, float angleMaximumLimit)
         {
             if (actReceiver == null)
             {
@@ -653,7 +653,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             endPointGetting.ActionCompleted += new EventHandler<ActionResultEventArgs>(endPointGetting_ActionCompleted);
             currentState = AngleGettingStatus.EndPoint;
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IxtadorPoint angleStartingDirectionPoint,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, GsiPoint angleStartingDirectionPoint,
             EventHandler<AngleValidationEventArgs> validateAngle, float angleMinimumLimit, float angleMaximumLimit)
         {
             if (actReceiver == null)
@@ -709,7 +709,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                 // are restored. The display then holds at the last valid angle instead of
                 // following the cursor.
                 float backup = acquiredAngle;
-                IxtadorPoint backupEndPoint = endPoint.Clone();
+                GsiPoint backupEndPoint = endPoint.Clone();
                 endPoint = endPointGetting.AcquiredPoint;
                 acquiredAngle = GetAngle(refPoint, directionPoint, endPoint);
                 if (validateAngle != null)

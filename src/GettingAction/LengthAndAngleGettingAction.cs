@@ -1,5 +1,5 @@
-using Ixtador.Framework;
-using Ixtador.Framework.Shapes;
+using Gsi.Framework;
+using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -23,10 +23,10 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         #region Fields
 
         private IActionReceiver iActReceiver;
-        private IxtadorPoint refPoint;
+        private GsiPoint refPoint;
         private float acquiredLength;
         private float acquiredAngle;
-        private IxtadorPoint acquiredPoint;
+        private GsiPoint acquiredPoint;
         private float lengthShowOffsetInPixels;
         private float angleShowRadiusInPixel;
         private LengthGettingStatus lengthStatus;
@@ -46,7 +46,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
         private EventHandler<LengthValidationEventArgs> validateLength;
         private bool validationRequired;
-        private IList<IxtadorPoint> snapDirectionPoints;
+        private IList<GsiPoint> snapDirectionPoints;
         private bool useSnapDirectionPoints;
 
         private string referencePointTooltip;
@@ -73,7 +73,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// read. It reuses and changes one shared instance, so a caller that keeps the returned
         /// object sees later values.
         /// </summary>
-        public IxtadorPoint AcquiredPoint
+        public GsiPoint AcquiredPoint
         {
             get
             {
@@ -532,7 +532,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
         public LengthAndAngleGettingAction()
         {
-            acquiredPoint = new IxtadorPoint();
+            acquiredPoint = new GsiPoint();
 
             lengthShowOffsetInPixels = 40.0f;
             angleShowRadiusInPixel = 100.0f;
@@ -631,8 +631,8 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
                     graphics.DisableDashMode();
                 }
-                graphics.DrawBorder(this.lengthTxtbox, IxtadorColor.Black);
-                graphics.DrawBorder(this.angleTxtbox, IxtadorColor.Black);
+                graphics.DrawBorder(this.lengthTxtbox, GsiColor.Black);
+                graphics.DrawBorder(this.angleTxtbox, GsiColor.Black);
             }
         }
 
@@ -681,7 +681,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
             // In this overload the reference point is a new default point rather than a caller's
             // point.
-            this.refPoint = new IxtadorPoint();
+            this.refPoint = new GsiPoint();
             this.pointGetting = this.iActReceiver.CreatePointGettingAction();
 
             this.pointGetting.ForceDisableTextBoxes = true;
@@ -711,7 +711,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
             this.iActReceiver = actReceiver;
 
-            this.refPoint = new IxtadorPoint();
+            this.refPoint = new GsiPoint();
             this.pointGetting = this.iActReceiver.CreatePointGettingAction();
 
             this.pointGetting.Tooltip = this.referencePointTooltip;
@@ -728,7 +728,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint)
         {
             #region Check Parameters
 
@@ -766,7 +766,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint,
             EventHandler<LengthValidationEventArgs> validateLength)
         {
             #region Check Parameters
@@ -808,7 +808,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, bool positiveLengthOnly)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, bool positiveLengthOnly)
         {
             #region Check Parameters
 
@@ -846,7 +846,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, bool positiveLengthOnly,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, bool positiveLengthOnly,
             EventHandler<LengthValidationEventArgs> validateLength)
         {
             #region Check Parameters
@@ -889,7 +889,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IList<IxtadorPoint> snapDirectionPoints)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, IList<GsiPoint> snapDirectionPoints)
         {
             #region Check Parameters
 
@@ -932,7 +932,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IList<IxtadorPoint> snapDirectionPoints,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, IList<GsiPoint> snapDirectionPoints,
             EventHandler<LengthValidationEventArgs> validateLength)
         {
             #region Check Parameters
@@ -981,7 +981,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IList<IxtadorPoint> snapDirectionPoints,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, IList<GsiPoint> snapDirectionPoints,
             bool positiveLengthOnly)
         {
             #region Check Parameters
@@ -1024,7 +1024,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             this.InitializeTextBoxes();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, IList<IxtadorPoint> snapDirectionPoints,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, IList<GsiPoint> snapDirectionPoints,
             bool positiveLengthOnly, EventHandler<LengthValidationEventArgs> validateLength)
         {
             #region Check Parameters

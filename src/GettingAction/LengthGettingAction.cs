@@ -1,6 +1,6 @@
-using Ixtador.Framework;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.Util;
+using Gsi.Framework;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Enums;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -25,8 +25,8 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         private LengthGettingTextBoxStatus lengthGettingTextBoxStatus;
         private float acquiredLength;
         private IActionReceiver iActReceiver;
-        private IxtadorPoint startPoint;
-        private IxtadorPoint endPoint;
+        private GsiPoint startPoint;
+        private GsiPoint endPoint;
         private float directionalAngle;
         private bool directionalMode;
         private bool positiveOnlyMode;
@@ -41,12 +41,12 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         private String endPointTooltip;
         private bool isDisposed;
 
-        public IxtadorPoint StartPoint
+        public GsiPoint StartPoint
         {
             get { return startPoint; }
             set { startPoint = value; }
         }
-        public IxtadorPoint EndPoint
+        public GsiPoint EndPoint
         {
             get { return endPoint; }
             set { endPoint = value; }
@@ -262,10 +262,10 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                     // The previous length and end point are saved so they can be put back if the
                     // caller's rule rejects the new length.
                     float orgLength = acquiredLength;
-                    IxtadorPoint orgPt = endPoint.Clone();
+                    GsiPoint orgPt = endPoint.Clone();
                     if (directionalMode)
                     {
-                        IxtadorPoint projPoint =
+                        GsiPoint projPoint =
                             PointUtil.ProjectedPointOnGivenLine(startPoint, directionalAngle, pointGetting.AcquiredPoint);
                         endPoint.Copy(projPoint);
                         // In directional mode the sign says which side of the start the projection
@@ -360,8 +360,8 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         #region Constructor(s)
         public LengthGettingAction()
         {
-            startPoint = new IxtadorPoint();
-            endPoint = new IxtadorPoint();
+            startPoint = new GsiPoint();
+            endPoint = new GsiPoint();
             acquiredLength = -1f;
             lengthGettingStatus = LengthGettingStatus.None;
             lengthShowOffsetInPixels =40f;
@@ -425,7 +425,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                     }
                     // The border is drawn only while the guides are shown, which is the same
                     // condition as the box's visibility.
-                    graphics.DrawBorder(lengthTxtbox, IxtadorColor.Black);
+                    graphics.DrawBorder(lengthTxtbox, GsiColor.Black);
                 }
             }
         }
@@ -485,7 +485,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// The text box is created last so that state and the point action exist first.
         /// InitilizeTextBox also sets EndPoint again.
         /// </summary>
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint)
         {
             if (actReceiver == null)
                 throw new ArgumentNullException("actReceiver");
@@ -505,7 +505,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             InitilizeTextBox();
 
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, bool positiveLengthOnly)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, bool positiveLengthOnly)
         {
             if (actReceiver == null)
                 throw new ArgumentNullException("actReceiver");
@@ -526,7 +526,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             InitilizeTextBox();
         }
 
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint,
             EventHandler<LengthValidationEventArgs> validateLength)
         {
             if (actReceiver == null)
@@ -550,7 +550,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             InitilizeTextBox();
 
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint,
            EventHandler<LengthValidationEventArgs> validateLength, bool positiveLengthOnly)
         {
             if (actReceiver == null)
@@ -580,7 +580,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// The directional overloads must be given a directional angle. Projection onto the line
         /// through the reference point at this angle defines the end point.
         /// </summary>
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, float directionalAngle)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, float directionalAngle)
         {
             if (actReceiver == null)
                 throw new ArgumentNullException("actReceiver");
@@ -604,7 +604,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             InitilizeTextBox();
 
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, float directionalAngle,bool positiveLengthOnly)
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, float directionalAngle,bool positiveLengthOnly)
         {
             if (actReceiver == null)
                 throw new ArgumentNullException("actReceiver");
@@ -625,7 +625,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             pointGetting.AcquiredPoint.Copy(referencePoint);
             InitilizeTextBox();
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, float directionalAngle,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, float directionalAngle,
             EventHandler<LengthValidationEventArgs> validateLength)
         {
             if (actReceiver == null)
@@ -649,7 +649,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             lengthGettingStatus = LengthGettingStatus.EndPoint;
             InitilizeTextBox();
         }
-        public void Initialize(IActionReceiver actReceiver, IxtadorPoint referencePoint, float directionalAngle,
+        public void Initialize(IActionReceiver actReceiver, GsiPoint referencePoint, float directionalAngle,
             bool positiveLengthOnly, EventHandler<LengthValidationEventArgs> validateLength)
         {
             if (actReceiver == null)
@@ -698,10 +698,10 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                 (lengthGettingTextBoxStatus != LengthGettingTextBoxStatus.EnteringStarted))
             {
                 float orgLength = acquiredLength;
-                IxtadorPoint orgPt = endPoint.Clone();
+                GsiPoint orgPt = endPoint.Clone();
                 if (directionalMode)
                 {
-                    IxtadorPoint projPoint =
+                    GsiPoint projPoint =
                         PointUtil.ProjectedPointOnGivenLine(startPoint, //startPoint
                             directionalAngle, pointGetting.AcquiredPoint); // end Point
                     endPoint.Copy(projPoint);

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Factory;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Factory;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -35,7 +35,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
             }
 
             // The marker gets no position from the acquired point here; only the preview uses it.
-            IxtadorDelay delay = ShapeFactory.CreateShape(IxtadorShapeType.Delay) as IxtadorDelay;
+            GsiDelay delay = ShapeFactory.CreateShape(GsiShapeType.Delay) as GsiDelay;
 
             // The add is wrapped in a token so undo removes the marker as one "delay Insert" step.
             ActionToken token = iActReceiver.UndoRedoStack.IssueNewToken(iActReceiver.CanvasId, "delay Insert");
@@ -62,7 +62,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
             // new Bitmap is made on every call.
             graphics.SetDrawingColor(iActReceiver.Environment.InsertingShapeColor);
 
-            IxtadorDelay delay = ShapeFactory.CreateShape(IxtadorShapeType.Delay) as IxtadorDelay;
+            GsiDelay delay = ShapeFactory.CreateShape(GsiShapeType.Delay) as GsiDelay;
             // Start and end are set to the same acquired point, so the preview marker has no
             // extent.
             delay.StartPoint = pointGettingAction.AcquiredPoint;

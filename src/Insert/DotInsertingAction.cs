@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Factory;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Factory;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -37,7 +37,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
                 return;
             }
 
-            IxtadorDot dot = ShapeFactory.CreateShape(IxtadorShapeType.Dot) as IxtadorDot;
+            GsiDot dot = ShapeFactory.CreateShape(GsiShapeType.Dot) as GsiDot;
             // Only X and Y are copied from the acquired point, so the dot holds a fixed copy, not
             // a reference to the moving cursor.
             dot.X = pointGettingAction.AcquiredPoint.X;
@@ -70,7 +70,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
 
             // A temporary dot built each repaint previews the dot at the cursor; it is never added
             // to the canvas.
-            IxtadorDot dot = ShapeFactory.CreateShape(IxtadorShapeType.Dot) as IxtadorDot;
+            GsiDot dot = ShapeFactory.CreateShape(GsiShapeType.Dot) as GsiDot;
             dot.X  = pointGettingAction.AcquiredPoint.X;
             dot.Y  = pointGettingAction.AcquiredPoint.Y;
 

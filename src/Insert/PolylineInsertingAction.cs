@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ixtador.Framework.Factory;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
+using Gsi.Framework.Factory;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
 
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Events;
@@ -34,7 +34,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
         private PolylineInsertingState  currentState;
         private PointGettingAction      nextPointGetting;
         private IActionReceiver         iActionReceiver;
-        private List<IxtadorPoint>          points;
+        private List<GsiPoint>          points;
 
         private ContextMenuItemInfo     mnuPolylineEnd;
         private ContextMenuItemInfo     mnuPolylineClose;
@@ -44,7 +44,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
         public PolylineInsertingAction()
         {
             currentState    = PolylineInsertingState.None;
-            points          = new List<IxtadorPoint>();
+            points          = new List<GsiPoint>();
         }
 
         #region ContextMenu Event Handlers
@@ -59,7 +59,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
                 // shape is built.
                 nextPointGetting.Terminate();
 
-                IxtadorPolyline newPolyline = ShapeFactory.CreateShape(IxtadorShapeType.Polyline) as IxtadorPolyline;
+                GsiPolyline newPolyline = ShapeFactory.CreateShape(GsiShapeType.Polyline) as GsiPolyline;
                 newPolyline.Color = iActionReceiver.Environment.InsertingShapeColor;
                 // The collected list itself becomes the vertex list, so the new shape shares it
                 // with this action.
@@ -97,7 +97,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
                 // finishes.
                 if(points.Count > 1)
                 {
-                    IxtadorPolyline newPolyline = ShapeFactory.CreateShape(IxtadorShapeType.Polyline) as IxtadorPolyline;
+                    GsiPolyline newPolyline = ShapeFactory.CreateShape(GsiShapeType.Polyline) as GsiPolyline;
                     newPolyline.Color = iActionReceiver.Environment.InsertingShapeColor;
                     newPolyline.Vertices = points;
 
@@ -154,15 +154,15 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
 
 
             // The last vertex is the anchor the next point is taken relative to.
-            List<IxtadorPoint> anchorList = new List<IxtadorPoint>();
+            List<GsiPoint> anchorList = new List<GsiPoint>();
             anchorList.Add(points[points.Count-1].Clone());
 
             List<ObjectSnapPoint> objSnapPointList = new List<ObjectSnapPoint>();
 
             // A throwaway copy of the vertices gives each end-point snap target an owning shape,
             // letting the user snap back onto earlier nodes (needed for closing by hand).
-            IxtadorPolyline tmpPolyLine = ShapeFactory.CreateShape(IxtadorShapeType.Polyline) as IxtadorPolyline;
-            tmpPolyLine.Vertices.AddRange(Ixtador.Framework.Util.PointUtil.CreateClone(points));
+            GsiPolyline tmpPolyLine = ShapeFactory.CreateShape(GsiShapeType.Polyline) as GsiPolyline;
+            tmpPolyLine.Vertices.AddRange(Gsi.Framework.Util.PointUtil.CreateClone(points));
             for(int i=0; i<points.Count; i++)
             {
                 objSnapPointList.Add(new ObjectSnapPoint(points[i].Clone(), tmpPolyLine,ObjectSnappingTypes.EndPoint));
@@ -268,7 +268,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
                 currentState = PolylineInsertingState.None;
 
                 // Unlike the menu paths, no inserting color is applied here.
-                IxtadorPolyline newPolyline = ShapeFactory.CreateShape(IxtadorShapeType.Polyline) as IxtadorPolyline;
+                GsiPolyline newPolyline = ShapeFactory.CreateShape(GsiShapeType.Polyline) as GsiPolyline;
                 newPolyline.Vertices = points;
 
                 ActionToken token = iActionReceiver.UndoRedoStack.IssueNewToken(iActionReceiver.CanvasId, "Polyline Insert");

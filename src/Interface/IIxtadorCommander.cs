@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.Shapes.Associations;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.Shapes.Associations;
 using ZalmeFen.Controls.ControlCanvas.Factory;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using System.Windows.Forms;
-using Ixtador.Framework.UndoRedo;
+using Gsi.Framework.UndoRedo;
 using System.Drawing;
 namespace ZalmeFen.Controls.ControlCanvas.Interface
 {
@@ -24,7 +24,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         InsertingActionFactory InsertingActionFactory { get; }
 
         CanvasEnvironmentVariables Environment { get; }
-        ReadOnlyCollection<IxtadorShape> SelectedShapes { get; }
+        ReadOnlyCollection<GsiShape> SelectedShapes { get; }
         ShapeDocument Document { get; set; }
         EditingActionFactory EditingActionFactory { get; }
         /// <summary>
@@ -51,7 +51,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// This can differ from CanvasId, which names the document the undo/redo entries act on.
         /// </summary>
         int UndoRedoTargetDocumentId { get; }
-        IxtadorPoint CurrentMousePointCoordinates { get; }
+        GsiPoint CurrentMousePointCoordinates { get; }
         /// <summary>
         /// 绘制中心线
         /// </summary>
@@ -60,7 +60,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// <param name="topmid"></param>
         /// <param name="bottommid"></param>
         /// <param name="thinkness"></param>
-        void DrawCenterLine(IxtadorPoint leftmid, IxtadorPoint rigMid, IxtadorPoint topmid, IxtadorPoint bottommid, float thinkness = 2);
+        void DrawCenterLine(GsiPoint leftmid, GsiPoint rigMid, GsiPoint topmid, GsiPoint bottommid, float thinkness = 2);
         /// <summary>
         /// The shown code does not set the range of this value.
         /// </summary>
@@ -73,17 +73,17 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// </summary>
         void  Save2Picture(int x, int y, int width, int height, string filename);
 
-        void AddNewShapes(IxtadorShape shape);
-        void AddNewShapes(IEnumerable<IxtadorShape> shapeList);
+        void AddNewShapes(GsiShape shape);
+        void AddNewShapes(IEnumerable<GsiShape> shapeList);
         /// <summary>
         /// The handler is meant to update the dependent shape when the shape it refers to changes.
         /// </summary>
-        void AddShapeAssociation(IxtadorShape dependentShape, IShapeAssociationHandler shapeChangeHandler);
-        void AddToSelectedShapes(IxtadorShape shape);
-        void AddToSelectedShapes(IList<IxtadorShape> shapes);
+        void AddShapeAssociation(GsiShape dependentShape, IShapeAssociationHandler shapeChangeHandler);
+        void AddToSelectedShapes(GsiShape shape);
+        void AddToSelectedShapes(IList<GsiShape> shapes);
         void ClearSelectedShapes();
-        void DeleteShapes(IxtadorShape shape);
-        void DeleteShapes(IEnumerable<IxtadorShape> shapeList);
+        void DeleteShapes(GsiShape shape);
+        void DeleteShapes(IEnumerable<GsiShape> shapeList);
         AngleGettingAction CreateAngleGettingAction();
         LengthGettingAction CreateLengthGettingAction();
         LengthAndAngleGettingAction CreateLengthAndAngleGettingAction();
@@ -100,26 +100,26 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// Raise event for specific shape property changed
         ///  mainly for the cases that the shape refer to another shape
         /// </summary>
-        void ShapePropertyChanged(IxtadorShape shape);
+        void ShapePropertyChanged(GsiShape shape);
 
         /// <summary>
         /// Raise event for specific shape property changed
         /// mainly for the cases that the shape refer to another shape
         /// </summary>
         /// <param name="shapeList"></param>
-        void ShapePropertyChanged(IEnumerable<IxtadorShape> shapeList);
+        void ShapePropertyChanged(IEnumerable<GsiShape> shapeList);
 
         /// <summary>
         /// This turns document coordinates into screen pixels, and ToReal turns them back.
         /// </summary>
-        IxtadorPoint ToPixel(float realX, float realY);
-        IxtadorPoint ToReal(float pixelX, float pixelY);
+        GsiPoint ToPixel(float realX, float realY);
+        GsiPoint ToReal(float pixelX, float pixelY);
         /// <summary>
         /// A separate conversion used for points from the mouse wheel.
         /// </summary>
-        IxtadorPoint ToRealWheel(float pixelX, float pixelY);
-        IxtadorPoint ToPixel(IxtadorPoint realPoint);
-        IxtadorPoint ToReal(IxtadorPoint pixelPoint);
+        GsiPoint ToRealWheel(float pixelX, float pixelY);
+        GsiPoint ToPixel(GsiPoint realPoint);
+        GsiPoint ToReal(GsiPoint pixelPoint);
         /// <summary>
         /// The level argument chooses how much of the view is redrawn.
         /// </summary>
@@ -137,13 +137,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         void AddController(Control ctrl);
         void RemoveController(Control ctrl);
         void UpdateViewport(float viewOriginX, float viewOriginY, float zoomFactor);
-        void AddToMaskedShapes(IEnumerable<IxtadorShape> shapes);
+        void AddToMaskedShapes(IEnumerable<GsiShape> shapes);
         void ClearMaskedShapes();
         string GetLocalizeString(string key);
         /// <summary>
         /// This finds the shape's position in the document.
         /// </summary>
-        CompositeIndex FindShapeIndex(IxtadorShape shape);
+        CompositeIndex FindShapeIndex(GsiShape shape);
     }
 
     /// <summary>
@@ -169,9 +169,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         ShapeDocument Document { get; set; }
         CanvasEnvironmentVariables Environment { get; }
         bool AntiAliasEnabled { get; set; }
-        IxtadorPoint CurrentMousePointCoordinates { get; }
-        ReadOnlyCollection<IxtadorShape> SelectedShapes { get; }
-        IxtadorLayer CurrentLayer { get; set; }
+        GsiPoint CurrentMousePointCoordinates { get; }
+        ReadOnlyCollection<GsiShape> SelectedShapes { get; }
+        GsiLayer CurrentLayer { get; set; }
         /// <summary>
         /// This holds whether the document has unsaved changes.
         /// </summary>
@@ -185,7 +185,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// UpdateViewport.
         /// </summary>
         float FixedZoomFactor { set; get; }
-        IxtadorRectangle ClippingRectangle { get; }
+        GsiRectangle ClippingRectangle { get; }
         /// <summary>
         /// The rectangle is given by its centre, with the angle turning it around that centre.
         /// </summary>
@@ -197,12 +197,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         void DrawMark(float x, float y, float width=10,float thickness=2);
         void DrawString(float x, float y, string text, string fontName = "Arial", System.Drawing.FontStyle fontStyle = System.Drawing.FontStyle.Regular, int size = 12);
         void DrawBitmap(System.Drawing.Bitmap mp, float x, float y);
-        void DeleteShapes(IEnumerable<IxtadorShape> shapeList);
+        void DeleteShapes(IEnumerable<GsiShape> shapeList);
         /// <summary>
         /// This deletes the shapes that are not selected.
         /// </summary>
         void DeleteOtherShapes();
-        void DeleteShapes(IxtadorShape shape);
+        void DeleteShapes(GsiShape shape);
         event EventHandler<Events.ShapeEventArgs> ShapePropertyChanged;
         event EventHandler<Events.ShapeEventArgs> ShapesAdded;
         event EventHandler<Events.ShapeEventArgs> ShapesDeleted;
@@ -212,12 +212,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         event EventHandler<Events.LocalizeStringEventArgs> LocalizeString;
         void AddCustomShape(ICustomShape customShape);
         void RemoveCustomShape(ICustomShape customShape);
-        void SelectShapes(IEnumerable<IxtadorShape> shapeList);
-        void SelectLayer(IxtadorLayer layer);
-        void AddToSelectedShapes(IxtadorShape shape);
-        void AddToSelectedShapes(IList<IxtadorShape> shapeList);
-        void RemoveFromSelectedShapes(IxtadorShape shape);
-        void RemoveFromSelectedShapes(IList<IxtadorShape> shapeList);
+        void SelectShapes(IEnumerable<GsiShape> shapeList);
+        void SelectLayer(GsiLayer layer);
+        void AddToSelectedShapes(GsiShape shape);
+        void AddToSelectedShapes(IList<GsiShape> shapeList);
+        void RemoveFromSelectedShapes(GsiShape shape);
+        void RemoveFromSelectedShapes(IList<GsiShape> shapeList);
         /// <summary>
         /// This starts an interactive insert of the given kind.
         /// </summary>
@@ -276,7 +276,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// </summary>
         void ZoomIn();
         void ZoomOut();
-        void ZoomRectangle(IxtadorPoint lowerLeftCorner, IxtadorPoint upperRightPoint);
+        void ZoomRectangle(GsiPoint lowerLeftCorner, GsiPoint upperRightPoint);
         void ZoomWindow();
         void ZoomAll();
         void Pan();
@@ -323,7 +323,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Interface
         /// <summary>
         /// Returns true when the point selects the shape.
         /// </summary>
-        bool SelectShape(IxtadorPoint point);
+        bool SelectShape(GsiPoint point);
     }
 
 }

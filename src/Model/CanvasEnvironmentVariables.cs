@@ -1,4 +1,4 @@
-using Ixtador.Framework;
+using Gsi.Framework;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -110,21 +110,21 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
             HotspotPixelSize = 10;
             SelectionPixelDistance = 7;
 
-            EditableHotspotColor = IxtadorColor.FromArgb(255, 228, 97, 196);
-            CanvasBackgroundColor = IxtadorColor.Black;
-            AxisColor = IxtadorColor.Red;
-            NonEditableHotspotColor = IxtadorColor.FromArgb(255, 136, 136, 136);
-            ShapeHighlightingColor = IxtadorColor.FromArgb(255, 0, 132, 223);
+            EditableHotspotColor = GsiColor.FromArgb(255, 228, 97, 196);
+            CanvasBackgroundColor = GsiColor.Black;
+            AxisColor = GsiColor.Red;
+            NonEditableHotspotColor = GsiColor.FromArgb(255, 136, 136, 136);
+            ShapeHighlightingColor = GsiColor.FromArgb(255, 0, 132, 223);
             HighlightTheShapesSelecting = true;
-            SelectionWindowBorderColorCrossesOrInsideShapes = IxtadorColor.Black;
+            SelectionWindowBorderColorCrossesOrInsideShapes = GsiColor.Black;
             // The first argument here is 40, where every other colour in this constructor uses
             // 255. Read as the alpha channel, this makes the selection window background mostly
             // see-through.
-            SelectionWindowBackgroundColorCrossesOrInsideShapes = IxtadorColor.FromArgb(40, 127, 233, 255);
-            InsertingShapeColor = IxtadorColor.FromArgb(255, 22, 227, 96);
-            EditingShapeColor = IxtadorColor.FromArgb(255, 0, 132, 223);
-            EditingSelectedHotspotColor = IxtadorColor.FromArgb(255, 0, 0, 255);
-            ActionGuidesAndTextColor = IxtadorColor.FromArgb(255, 200, 50, 146);
+            SelectionWindowBackgroundColorCrossesOrInsideShapes = GsiColor.FromArgb(40, 127, 233, 255);
+            InsertingShapeColor = GsiColor.FromArgb(255, 22, 227, 96);
+            EditingShapeColor = GsiColor.FromArgb(255, 0, 132, 223);
+            EditingSelectedHotspotColor = GsiColor.FromArgb(255, 0, 0, 255);
+            ActionGuidesAndTextColor = GsiColor.FromArgb(255, 200, 50, 146);
             ShowOnscreenValueBoxes = true;
             ShowAxis = true;
             AllowZoomByMouseWheel = true;
@@ -362,7 +362,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
 
         /// <summary>
         /// Colours throughout this class are kept as int values, such as those produced by
-        /// IxtadorColor in the constructor. They are written to and read from the binary format as
+        /// GsiColor in the constructor. They are written to and read from the binary format as
         /// plain Int32.
         /// </summary>
         public int EditingSelectedHotspotColor

@@ -1,5 +1,5 @@
-using Ixtador.Framework;
-using Ixtador.Framework.Shapes;
+using Gsi.Framework;
+using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using System;
 using System.Drawing;
@@ -155,8 +155,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
             {
                 // Create temp graphics to measure text size
                 Font font = iActionReceiver.Environment.CanvasTooltipInfo.TooltipFont;
-                Color colorOuter = IxtadorColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.BackgroundOuterColor);
-                Color colorCenter = IxtadorColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.BackgroundCenterColor);
+                Color colorOuter = GsiColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.BackgroundOuterColor);
+                Color colorCenter = GsiColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.BackgroundCenterColor);
                 // A 1x1 bitmap exists only to get a Graphics for measuring; the real bitmap size
                 // depends on the result.
                 Bitmap tempbmp = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
@@ -208,7 +208,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
                 // Radius 2 keeps the corners small next to typical one-line text heights.
                 tempgraph.FillPath(gradientBrush, GetRoundedRectangle(tooltipRect, 2));
 
-                Brush textBrush = new SolidBrush(IxtadorColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.TooltipTextColor));
+                Brush textBrush = new SolidBrush(GsiColor.GetColor(iActionReceiver.Environment.CanvasTooltipInfo.TooltipTextColor));
                 tempgraph.DrawString(tooltipText, font, textBrush, tooltipRect, stringFormat);
 
                 // Free temp stuff
@@ -295,7 +295,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
         /// </summary>
         /// <param name="graphics">Canvas</param>
         /// <param name="tooltipLocation">Coordinate of the upper left corner of the bitmap</param>
-        internal void Show(IShapeDraw graphics, IxtadorPoint tooltipLocation)
+        internal void Show(IShapeDraw graphics, GsiPoint tooltipLocation)
         {
             Show(graphics, tooltipLocation.X, tooltipLocation.Y);
         }

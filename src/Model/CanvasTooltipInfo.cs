@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
-using Ixtador.Framework.Serialize;
-using Ixtador.Framework;
+using Gsi.Framework.Serialize;
+using Gsi.Framework;
 using System.IO;
 
 namespace ZalmeFen.Controls.ControlCanvas.Model
@@ -157,12 +157,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
             // Tooltips start disabled, so nothing is rendered until TooltipsEnabled is set to
             // true.
             tooltipFont = SystemFonts.DefaultFont;
-            // Colours are held as packed ints from IxtadorColor.FromArgb and turned back into
-            // Color by IxtadorColor.GetColor when drawn; both backgrounds are partly transparent,
+            // Colours are held as packed ints from GsiColor.FromArgb and turned back into
+            // Color by GsiColor.GetColor when drawn; both backgrounds are partly transparent,
             // text is opaque.
-            backgroundCenterColor = IxtadorColor.FromArgb(120, 210, 154, 49);
-            backgroundOuterColor = IxtadorColor.FromArgb(100, 227, 193, 130);
-            tooltipTextColor = IxtadorColor.FromArgb(255, 0, 0, 0);
+            backgroundCenterColor = GsiColor.FromArgb(120, 210, 154, 49);
+            backgroundOuterColor = GsiColor.FromArgb(100, 227, 193, 130);
+            tooltipTextColor = GsiColor.FromArgb(255, 0, 0, 0);
             tooltipsEnabled = false;
         }
         #endregion

@@ -1,6 +1,6 @@
-using Ixtador.Framework.Algorithms;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
+using Gsi.Framework.Algorithms;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -41,7 +41,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
                 // The token groups the delete and add below into a single undo entry and is
                 // returned only after they are done.
                 var token = iActReceiver.UndoRedoStack.IssueNewToken(iActReceiver.CanvasId, actionDescription);
-                IxtadorRectangle documentBbox = iActReceiver.Document.DocumentBoundingBox;
+                GsiRectangle documentBbox = iActReceiver.Document.DocumentBoundingBox;
                 if (documentBbox != null)
                 {
                     // Flatten tolerance scales with the document size: for a 300 by 400 bounding

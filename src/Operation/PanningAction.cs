@@ -1,4 +1,4 @@
-using Ixtador.Framework.Shapes;
+using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -18,7 +18,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
         private IActionReceiver iActReceiver;
 
-        private IxtadorPoint panPreviousPoint;
+        private GsiPoint panPreviousPoint;
 
         private enum PanningStatus
         {
@@ -39,7 +39,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
         public PanningAction()
         {
-            panPreviousPoint = new IxtadorPoint();
+            panPreviousPoint = new GsiPoint();
             status = PanningStatus.None;
         }
 

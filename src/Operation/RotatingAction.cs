@@ -1,7 +1,7 @@
-using Ixtador.Framework.Algorithms;
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.UndoRedo;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Algorithms;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.UndoRedo;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -35,7 +35,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
         private PointGettingAction referencePointGetting;
         private AngleGettingAction angleGetting;
-        private IxtadorPoint referencePoint;
+        private GsiPoint referencePoint;
         private float rotationAnglePrevious;
         /// <summary>
         /// The preview clones are rotated by the difference between these two, so they keep the
@@ -43,8 +43,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
         /// </summary>
         private float rotationAngleCurrent;
 
-        private IList<IxtadorShape> selectedShapeList;
-        private List<IxtadorShape> selectedShapeListClone;
+        private IList<GsiShape> selectedShapeList;
+        private List<GsiShape> selectedShapeListClone;
         private IAction editingAction;
 
         private RotatingActionStatus status;
@@ -95,15 +95,15 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
                 // Index lookup is done against the document so each undo command can record the
                 // shape and layer position of the shape it changes.
-                var compositeIndex = new Ixtador.Framework.Shapes.ShapeCompositeIndexSearcher(iActReceiver.Document);
+                var compositeIndex = new Gsi.Framework.Shapes.ShapeCompositeIndexSearcher(iActReceiver.Document);
 
                 for (int i = 0; i < selectedShapeList.Count; i++)
                 {
                     var shape = selectedShapeList[i];
 
-                    if (shape.ShapeType == IxtadorShapeType.Image)
+                    if (shape.ShapeType == GsiShapeType.Image)
                     {
-                        var image = (IxtadorImage)shape;
+                        var image = (GsiImage)shape;
                         // For images the command is created before rotating and updated
                         // afterwards, instead of cloning the whole shape.
                         var command = CreateImagePropertyChangedCmd(image, compositeIndex);
@@ -143,7 +143,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
             }
         }
 
-        private Ixtador.Framework.UndoRedo.ICommand CreateShapePropertyChangedCmd(IxtadorShape snapShotOfShapeBeforeChange, IxtadorShape changedShape, Ixtador.Framework.Shapes.ShapeCompositeIndexSearcher shapeCompositeIndex)
+        private Gsi.Framework.UndoRedo.ICommand CreateShapePropertyChangedCmd(GsiShape snapShotOfShapeBeforeChange, GsiShape changedShape, Gsi.Framework.Shapes.ShapeCompositeIndexSearcher shapeCompositeIndex)
         {
             var indexSet = shapeCompositeIndex.FindShapeIndex(changedShape);
 
@@ -156,7 +156,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
             return new ShapePropertyChangeCmd(iActReceiver.UndoRedoTargetDocumentId, changedShape, snapShotOfShapeBeforeChange, indexSet.ShapeIndex, indexSet.LayerIndex);
         }
 
-        private Ixtador.Framework.UndoRedo.ICommand CreateImagePropertyChangedCmd(IxtadorImage imageBeforeChange, Ixtador.Framework.Shapes.ShapeCompositeIndexSearcher shapeCompositeIndex)
+        private Gsi.Framework.UndoRedo.ICommand CreateImagePropertyChangedCmd(GsiImage imageBeforeChange, Gsi.Framework.Shapes.ShapeCompositeIndexSearcher shapeCompositeIndex)
         {
             var indexSet = shapeCompositeIndex.FindShapeIndex(imageBeforeChange);
 
@@ -168,7 +168,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
             return new ImageWithoutRasterPropertyChangeCmd(iActReceiver.UndoRedoTargetDocumentId, imageBeforeChange, indexSet.ShapeIndex, indexSet.LayerIndex);
         }
 
-        private static void UpdateCommandAfterImagePropertyChanged(IxtadorImage imageAfterChanged, ICommand command)
+        private static void UpdateCommandAfterImagePropertyChanged(GsiImage imageAfterChanged, ICommand command)
         {
             (command as ImageWithoutRasterPropertyChangeCmd)?.UpdateCommandAfterImageChanged(imageAfterChanged);
         }
@@ -210,21 +210,21 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
             }
             else
             {
-                selectedShapeListClone = new List<IxtadorShape>();
+                selectedShapeListClone = new List<GsiShape>();
                 for (var i = 0; i < selectedShapeList.Count; i++)
                 {
-                    if (selectedShapeList[i].ShapeType == IxtadorShapeType.Hatch)
+                    if (selectedShapeList[i].ShapeType == GsiShapeType.Hatch)
                     {
                         // An associative hatch gets no preview clone, while a non-associative one
                         // is previewed by cloning its boundary shapes.
-                        if (!((IxtadorHatch)selectedShapeList[i]).Associativity)
+                        if (!((GsiHatch)selectedShapeList[i]).Associativity)
                         {
-                            selectedShapeListClone.AddRange(ShapeUtil.CreateDeepClone(((IxtadorHatch)selectedShapeList[i]).BoundaryShapeList));
+                            selectedShapeListClone.AddRange(ShapeUtil.CreateDeepClone(((GsiHatch)selectedShapeList[i]).BoundaryShapeList));
                         }
                     }
-                    else if (selectedShapeList[i].ShapeType == IxtadorShapeType.PathText)
+                    else if (selectedShapeList[i].ShapeType == GsiShapeType.PathText)
                     {
-                        if (!((IxtadorPathText)selectedShapeList[i]).Associativity)
+                        if (!((GsiPathText)selectedShapeList[i]).Associativity)
                         {
                             // Non-associative path text is previewed by exploding it into simple
                             // shapes with a tolerance of 1.0.

@@ -1,5 +1,5 @@
-using Ixtador.Framework.Shapes;
-using Ixtador.Framework.Util;
+using Gsi.Framework.Shapes;
+using Gsi.Framework.Util;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
@@ -17,7 +17,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
     {
         public event EventHandler<ActionResultEventArgs> ActionCompleted;
 
-        public IxtadorPoint WindowPoint2
+        public GsiPoint WindowPoint2
         {
             get
             {
@@ -29,12 +29,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
             }
         }
 
-        private IxtadorPoint point1, point2;
+        private GsiPoint point1, point2;
         private IActionReceiver iActReceiver;
 
         private bool selectOnlyInsideShapes;
 
-        public IxtadorPoint WindowPoint1
+        public GsiPoint WindowPoint1
         {
             get
             {
@@ -53,8 +53,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
         public SelectionWindowAction()
         {
-            point1 = new IxtadorPoint();
-            point2 = new IxtadorPoint();
+            point1 = new GsiPoint();
+            point2 = new GsiPoint();
         }
 
         private bool IsOnlySelectInsideShapes()
