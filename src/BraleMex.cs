@@ -202,19 +202,19 @@ namespace ZalmeFen.Controls.ControlCanvas
 
             a.ValidSelectionMethod |= SelectionMethods.ClickOnTheShape;
 
-            if ((environment.SelectionMethod & SelectionMethods.ClickInsideTheShape) > 0)
+            if ((environment.SelectionMethod & CanvasSelectionMethods.ClickInsideTheShape) > 0)
             {
                 a.ValidSelectionMethod |= SelectionMethods.ClickInsideTheShape;
             }
 
-            if ((environment.SelectionMethod & SelectionMethods.MultipleSelectionEnabled) > 0)
+            if ((environment.SelectionMethod & CanvasSelectionMethods.CrossingWindow) > 0)
             {
                 a.ValidSelectionMethod |= SelectionMethods.CrossingWindow |
                                           SelectionMethods.PressSelectAllKey |
                                           SelectionMethods.PressDeselectAllKey;
                 a.MultipleSelectionEnabled = true;
             }
-            else if ((environment.SelectionMethod & SelectionMethods.NoMultipleSelection) > 0)
+            else if ((environment.SelectionMethod & CanvasSelectionMethods.NoMultipleSelection) > 0)
             {
                 a.ValidSelectionMethod |= SelectionMethods.PressDeselectAllKey;
                 a.MultipleSelectionEnabled = false;
@@ -226,7 +226,7 @@ namespace ZalmeFen.Controls.ControlCanvas
                 a.MultipleSelectionEnabled = true;
             }
 
-            if ((environment.SelectionMethod & SelectionMethods.ClickOnNothingFiresSelected) > 0)
+            if ((environment.SelectionMethod & CanvasSelectionMethods.ClearSelectionWhenNothingSelected) > 0)
             {
                 a.ValidSelectionMethod |= SelectionMethods.ClickOnNothingFiresSelected;
             }
@@ -289,10 +289,10 @@ namespace ZalmeFen.Controls.ControlCanvas
                     // Shift is read at completion time, not from the event that began the
                     // selection.
                     bool shift = ((ModifierKeys & Keys.Shift) > 0);
-                    bool noMultipleSelection = (environment.SelectionMethod & SelectionMethods.NoMultipleSelection) > 0;
-                    bool allowRemove = (environment.SelectionMethod & SelectionMethods.ShiftToRemove) > 0;
-                    bool allowToggle = (environment.SelectionMethod & SelectionMethods.ShiftToToggle) > 0;
-                    bool clickOnNothingFiresSelected = (environment.SelectionMethod & SelectionMethods.ClickOnNothingFiresSelected) > 0;
+                    bool noMultipleSelection = (environment.SelectionMethod & CanvasSelectionMethods.NoMultipleSelection) > 0;
+                    bool allowRemove = (environment.SelectionMethod & CanvasSelectionMethods.ShiftToRemove) > 0;
+                    bool allowToggle = (environment.SelectionMethod & CanvasSelectionMethods.ShiftToToggle) > 0;
+                    bool clickOnNothingFiresSelected = (environment.SelectionMethod & CanvasSelectionMethods.ClearSelectionWhenNothingSelected) > 0;
 
                     // Shape hits win over custom shapes; a custom shape is only considered when no
                     // regular shape was acquired.
@@ -2101,6 +2101,7 @@ namespace ZalmeFen.Controls.ControlCanvas
         public void SetDrawHandler(IShapeDrawCustom shapeDrawCustom)
         {
             this.shapeDrawCustom = shapeDrawCustom;
+            oglCanvas.shapeDrawCustom = shapeDrawCustom;
         }
 
         public void SetEditingActionFactory(EditingActionFactory factory)

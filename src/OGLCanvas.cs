@@ -560,7 +560,7 @@ namespace ZalmeFen.Controls.ControlCanvas
 
         #endregion Declarations
 
-        private IShapeDrawCustom shapeDrawCustom;
+        internal IShapeDrawCustom shapeDrawCustom;
         private float currentOGLDrawThickness;
 
         // For video

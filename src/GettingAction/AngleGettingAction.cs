@@ -347,9 +347,8 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         {
             if (validateAngle != null)
             {
-                // The validator gets the typed value as it is, in degrees. On the mouse paths it
-                // gets radians.
-                AngleValidationEventArgs args = new AngleValidationEventArgs(angleTxtbox.TextBoxValue);
+                // The validator gets radians, as on the mouse paths.
+                AngleValidationEventArgs args = new AngleValidationEventArgs(angleTxtbox.TextBoxValue * (float)Math.PI / 180);
                 validateAngle(this, args);
                 if (!args.AngleIsValid)
                 {

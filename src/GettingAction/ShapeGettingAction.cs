@@ -580,9 +580,9 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
                 bool bOk = SelectShape(mousePoint);
                 // While a drag window is open, completion comes from the window callback instead.
-                // When the Enter-key method is allowed, completion is reported even if the click
-                // picked nothing.
-                if (status != ShapeGettingStatus.Window && (bOk || (validSelectionMethod & SelectionMethods.PressEnterKey) > 0))
+                // When ClickOnNothingFiresSelected is allowed, completion is reported even if the
+                // click picked nothing.
+                if (status != ShapeGettingStatus.Window && (bOk || (validSelectionMethod & SelectionMethods.ClickOnNothingFiresSelected) > 0))
                 {
                     if (ActionCompleted != null)
                     {
@@ -637,7 +637,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                 }
                 else
                 {
-                    if ((validSelectionMethod & SelectionMethods.PressDoubleClickInsideTheShapeArea) > 0)
+                    if ((validSelectionMethod & SelectionMethods.ClickInsideTheShape) > 0)
                     {
                         tempShapes.Clear();
                         isOkToSearchWindow = SearchShapesWherePointIsInsideToSelection(pointClicked, tempShapes);
@@ -672,7 +672,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 
             if (!isOkToSearchWindow && !isOkToSearchCustomShapes)
             {
-                if ((validSelectionMethod & SelectionMethods.WindowWithCrossingShapes) > 0)
+                if ((validSelectionMethod & SelectionMethods.CrossingWindow) > 0)
                 {
                     // The window is pushed before it is initialized, and both corners start at the
                     // click point. The drag then moves the second corner.
@@ -725,7 +725,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                     }
                     else
                     {
-                        if ((validSelectionMethod & SelectionMethods.PressDoubleClickInsideTheShapeArea) > 0)
+                        if ((validSelectionMethod & SelectionMethods.ClickInsideTheShape) > 0)
                         {
                             currentSelectedShapes.Clear();
                             if (SearchShapesWherePointIsInsideToSelection(mousePoint, currentSelectedShapes))
