@@ -1,0 +1,9 @@
+namespace Gsi.Framework.Algorithms
+{
+    public enum PointLocation
+    {
+        Inside,
+        Outside,
+        OnBoundary,
+    }
+}
