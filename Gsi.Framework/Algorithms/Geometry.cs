@@ -149,14 +149,35 @@ namespace Gsi.Framework.Algorithms
             return minX > maxX ? null : new GsiRectangle(minX, maxX, minY, maxY);
         }
 
-        /// <summary>Points of an elliptical arc, one per at most π/64 of sweep.</summary>
+        /// <summary>
+        /// Points of an elliptical arc: one per at most π/64 of sweep, plus the points where X or Y is extreme,
+        /// so the bounds are exact.
+        /// </summary>
         internal static GsiPoint[] Arc(GsiPoint center, float major, float ratio, float axis, float start, float sweep)
         {
-            int n = Math.Max(1, (int)Math.Ceiling(Math.Abs(sweep) / (Math.PI / 64)));
-            var points = new GsiPoint[n + 1];
+            int n = Math.Max(1, (int)Math.Ceiling(Math.Abs(sweep) / (Math.PI / 64) - 1e-3));
+            var fractions = new List<double>();
             for (int i = 0; i <= n; i++)
             {
-                points[i] = PointOnEllipse(center, major, ratio, axis, start + sweep * i / n);
+                fractions.Add((double)i / n);
+            }
+            double b = major * ratio;
+            foreach (var extreme in new[] { Math.Atan2(-b * Math.Sin(axis), major * Math.Cos(axis)), Math.Atan2(b * Math.Cos(axis), major * Math.Sin(axis)) })
+            {
+                double low = Math.Min(start, start + sweep), high = Math.Max(start, start + sweep);
+                for (double t = extreme + Math.Ceiling((low - extreme) / Math.PI) * Math.PI; t < high; t += Math.PI)
+                {
+                    if (t > low)
+                    {
+                        fractions.Add((t - start) / sweep);
+                    }
+                }
+            }
+            fractions.Sort();
+            var points = new GsiPoint[fractions.Count];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = PointOnEllipse(center, major, ratio, axis, start + sweep * fractions[i]);
             }
             return points;
         }
