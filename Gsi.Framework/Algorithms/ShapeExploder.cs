@@ -59,7 +59,9 @@ namespace Gsi.Framework.Algorithms
                     }
                     return parts;
                 case GsiShapeType.RectangularArray:
-                    return ((GsiRectangularArray)shape).ExplodedArrayShapes.ToList();
+                    parts.AddRange(((GsiRectangularArray)shape).ExplodedArrayShapes);
+                    parts.ForEach(s => s.RenewShapeId());
+                    return parts;
                 case GsiShapeType.Path:
                     foreach (var segment in ((GsiPath)shape).Segments)
                     {

@@ -55,7 +55,6 @@ namespace Gsi.Framework.Shapes
             {
                 return texts;
             }
-            var font = new GsiSimpleText();
             float distance = 0;
             int segment = 1;
             float segmentStart = 0;
@@ -79,7 +78,7 @@ namespace Gsi.Framework.Shapes
                 };
                 text.SetLocation(new GsiPoint(a.X + along * (float)Math.Cos(angle), a.Y + along * (float)Math.Sin(angle)));
                 texts.Add(text);
-                distance += GsiText.MeasureAdvance(text.TextString, font.FontFaceName, font.FontStyle) * TextHeight;
+                distance += GsiText.MeasureAdvance(text.TextString, text.FontFaceName, text.FontStyle) * TextHeight;
             }
             return texts;
         }

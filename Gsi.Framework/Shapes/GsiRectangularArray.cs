@@ -25,7 +25,7 @@ namespace Gsi.Framework.Shapes
 
         public float Angle { get; set; }
 
-        /// <summary>The expanded copies, row by row.</summary>
+        /// <summary>The expanded copies, row by row; each copy keeps its source's Id.</summary>
         public IEnumerable<GsiShape> ExplodedArrayShapes
         {
             get
@@ -39,7 +39,6 @@ namespace Gsi.Framework.Shapes
                         foreach (var source in SourceShapes)
                         {
                             var copy = source.Clone();
-                            copy.RenewShapeId();
                             copy.Move(dx * cos - dy * sin, dx * sin + dy * cos);
                             yield return copy;
                         }
