@@ -1,0 +1,8 @@
+using System;
+
+namespace Gsi.Framework.UndoRedo
+{
+    public class UndoRedoEventArgs : EventArgs
+    {
+    }
+}
