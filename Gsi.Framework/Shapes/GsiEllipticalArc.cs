@@ -34,6 +34,11 @@ namespace Gsi.Framework.Shapes
             get { return Math.Abs(SweepAngle) >= 2 * Math.PI - 1e-4; }
         }
 
+        internal override GsiPoint Pivot
+        {
+            get { return CenterPoint; }
+        }
+
         public override void Move(float dx, float dy)
         {
             CenterPoint.Move(dx, dy);

@@ -28,14 +28,10 @@ namespace Gsi.Framework.Shapes
 
         public GsiManipulator Manipulator { get; set; }
 
-        /// <summary>The rotation pivot: the centre of the bounding box.</summary>
+        /// <summary>The rotation pivot: the centre of the bounding box (an arc's centre point).</summary>
         public ShapeBasePoint BasePoint
         {
-            get
-            {
-                var box = GetBoundingBox();
-                return new ShapeBasePoint(box == null ? new GsiPoint() : box.Center);
-            }
+            get { return new ShapeBasePoint(Pivot); }
         }
 
         public void RenewShapeId()
@@ -116,6 +112,15 @@ namespace Gsi.Framework.Shapes
 
         /// <summary>The outline as polylines (a closed one repeats its first point).</summary>
         internal abstract List<GsiPoint[]> GetOutlines();
+
+        internal virtual GsiPoint Pivot
+        {
+            get
+            {
+                var box = GetBoundingBox();
+                return box == null ? new GsiPoint() : box.Center;
+            }
+        }
 
         internal GsiRectangle GetBoundingBox()
         {
