@@ -554,7 +554,7 @@ namespace ZalmeFen.Controls.ControlCanvas
 
         private uint readingPixelFormat;
 
-        const string file = "D:\\jdoe\\OGLCanvas.txt";
+        static readonly string file = Path.DirectorySeparatorChar == '\\' ? "D:\\jdoe\\OGLCanvas.txt" : Path.Combine(Path.GetTempPath(), "OGLCanvas.txt");
 
         private IContainer components = null;
 
@@ -2729,6 +2729,183 @@ namespace ZalmeFen.Controls.ControlCanvas
             catch (Exception exc)
             {
                 WriteLog(exc.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Fills all contours together as one region; a contour inside another cuts a hole (odd
+        /// winding).
+        /// </summary>
+        public void FillRegion(IEnumerable<GsiPoint[]> contourCollection)
+        {
+            var handles = new List<GCHandle>();
+            try
+            {
+                var counts = new List<int>();
+                foreach (var contour in contourCollection)
+                {
+                    var pointArray = new double[contour.Length * 3];
+                    for (var i = 0; i < contour.Length; i++)
+                    {
+                        pointArray[i * 3] = contour[i].X;
+                        pointArray[i * 3 + 1] = contour[i].Y;
+                    }
+
+                    handles.Add(GCHandle.Alloc(pointArray, GCHandleType.Pinned));
+                    counts.Add(contour.Length);
+                }
+
+                OglNativeMethods.FillContours(handles.Select(h => h.AddrOfPinnedObject()).ToArray(), counts.ToArray());
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+            finally
+            {
+                foreach (var handle in handles)
+                    handle.Free();
+            }
+        }
+
+        public void DrawHatch(GsiHatch hatch)
+        {
+            try
+            {
+                var hatchData = hatch.GetLoadedData();
+                OglNativeMethods.AddCbnFloatBuffer(hatchData, hatchData.Length);
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Queued like the editable hotspots, but drawn round so it reads as not draggable.
+        /// </summary>
+        public void DrawNonEditableHotspot(float x, float y, float hotspotRealSize, int color)
+        {
+            try
+            {
+                hotSpotsToBeDrawn.Add(new HotspotData { Shape = HotspotShape.Round, X = x, Y = y, HotspotRealSize = hotspotRealSize, Color = color });
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Draws the points as single GL points after transforming them by matrix.
+        /// </summary>
+        public void DrawPoints(IEnumerable<GsiPoint> pointCollection, Matrix matrix)
+        {
+            try
+            {
+                var points = pointCollection.Select(p => new PointF(p.X, p.Y)).ToArray();
+                if (points.Length == 0)
+                    return;
+                matrix.TransformPoints(points);
+                OglNativeMethods.glBegin(DrawPrimitive.GL_POINTS);
+                foreach (var point in points)
+                    OglNativeMethods.glVertex2f(point.X, point.Y);
+                OglNativeMethods.glEnd();
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Draws the path's segments (lines, polylines, arcs, Bezier curves) in the current style.
+        /// </summary>
+        public void DrawPath(GsiPath path)
+        {
+            try
+            {
+                var pointBuffer = new List<float>();
+                foreach (var segment in path.Segments)
+                {
+                    switch (segment.ShapeType)
+                    {
+                        case GsiShapeType.Line:
+                            DrawLine((GsiLine)segment, pointBuffer);
+                            break;
+                        case GsiShapeType.Polyline:
+                            DrawPolyline((GsiPolyline)segment, pointBuffer);
+                            break;
+                        case GsiShapeType.EllipticalArc:
+                            DrawEllipticalArc((GsiEllipticalArc)segment, pointBuffer);
+                            break;
+                        case GsiShapeType.Bezier:
+                            DrawBezier(((GsiBezierPath)segment).ControlPoints.ToArray(), pointBuffer);
+                            break;
+                    }
+                }
+
+                PushAndClearPointBuffer(pointBuffer);
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+        }
+
+        public void DrawBezierPath(GsiBezierPath bezierPath)
+        {
+            DrawBezier(bezierPath.ControlPoints.ToArray());
+        }
+
+        public void DrawBezier(GsiPoint controlPoint1, GsiPoint controlPoint2, GsiPoint controlPoint3, GsiPoint controlPoint4)
+        {
+            DrawBezier(new[] { controlPoint1, controlPoint2, controlPoint3, controlPoint4 });
+        }
+
+        /// <summary>
+        /// Draws a chain of cubic curves: points 0-3 form the first, and each further three points
+        /// continue from the last end point.
+        /// </summary>
+        public void DrawBezier(GsiPoint[] controlPointArray)
+        {
+            try
+            {
+                var pointBuffer = new List<float>();
+                DrawBezier(controlPointArray, pointBuffer);
+                PushAndClearPointBuffer(pointBuffer);
+            }
+            catch (Exception exc)
+            {
+                WriteLog(exc.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Appends the curves as line segments, about one per 5 screen pixels of control polygon
+        /// length.
+        /// </summary>
+        private void DrawBezier(GsiPoint[] points, List<float> pointBuffer)
+        {
+            for (var i = 0; i + 3 < points.Length; i += 3)
+            {
+                GsiPoint p0 = points[i], p1 = points[i + 1], p2 = points[i + 2], p3 = points[i + 3];
+                var length = DistanceToPixel(p0.DistanceTo(p1) + p1.DistanceTo(p2) + p2.DistanceTo(p3));
+                var steps = Math.Min(1000, Math.Max(1, (int)Math.Ceiling(length / 5)));
+                float lastX = p0.X, lastY = p0.Y;
+                for (var k = 1; k <= steps; k++)
+                {
+                    var t = (float)k / steps;
+                    var u = 1 - t;
+                    var x = u * u * u * p0.X + 3 * u * u * t * p1.X + 3 * u * t * t * p2.X + t * t * t * p3.X;
+                    var y = u * u * u * p0.Y + 3 * u * u * t * p1.Y + 3 * u * t * t * p2.Y + t * t * t * p3.Y;
+                    pointBuffer.Add(lastX);
+                    pointBuffer.Add(lastY);
+                    pointBuffer.Add(x);
+                    pointBuffer.Add(y);
+                    lastX = x;
+                    lastY = y;
+                }
             }
         }
 
