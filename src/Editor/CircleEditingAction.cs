@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
 using ZalmeFen.Controls.ControlCanvas.Model;
-using ZalmeFen.Controls.ControlCanvas.Others;
 using Gsi.Framework.Shapes;
 using Gsi.Framework.UndoRedo;
 using ZalmeFen.Controls.ControlCanvas.Interface;

@@ -9,7 +9,6 @@ using Gsi.Framework.UndoRedo;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
-using ZalmeFen.Controls.ControlCanvas.Interface.Accessor;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 
 namespace ZalmeFen.Controls.ControlCanvas.Editor
@@ -1516,8 +1515,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
                     sweepAngle = newTerminalAngle - startAngle;
 
-                    double ex = center.X + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Cos(axisAngle) - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
-                    double ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle) + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
+                    ex = center.X + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Cos(axisAngle) - minorLength * Math.Sin(startAngle + sweepAngle) * Math.Sin(axisAngle);
+                    ey = center.Y + majorLength * Math.Cos(startAngle + sweepAngle) * Math.Sin(axisAngle) + minorLength * Math.Sin(startAngle + sweepAngle) * Math.Cos(axisAngle);
 
                     graphics.SetDrawingColor(IActionReceiver.Environment.EditingShapeColor);
                     graphics.DrawLine(

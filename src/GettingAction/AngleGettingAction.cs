@@ -46,7 +46,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         ContextMenuItemInfo mnuAngleGetting;
         ContextMenuItemInfo mnuReferAngle;
         AngleGettingTextBoxStatus angleGettingTextBoxStatus;
-        ZalmeFen.Controls.ControlCanvas.GettingAction.NumericTextBox angleTxtbox;
+        ZalmeFen.Controls.ControlCanvas.NumericTextBox angleTxtbox;
         /// <summary>
         /// Once set from the context menu, this stays true for the life of the action. The text box
         /// and guides are then shown even when the environment setting is off.
@@ -155,7 +155,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         #region helper functions
         private void InitilizeTextBox()
         {
-            angleTxtbox = new ZalmeFen.Controls.ControlCanvas.GettingAction.NumericTextBox();
+            angleTxtbox = new ZalmeFen.Controls.ControlCanvas.NumericTextBox();
             
             // The box is 39 pixels wide and shows one decimal place. The default limits of ±1000
             // degrees are replaced by the Initialize overloads that take limits.

@@ -1,7 +1,6 @@
 using Gsi.Framework;
 using Gsi.Framework.Shapes;
 using Gsi.Framework.Util;
-using ZalmeFen.Controls.ControlCanvas.Enums;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;

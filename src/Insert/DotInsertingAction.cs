@@ -9,7 +9,6 @@ using ZalmeFen.Controls.ControlCanvas.Model;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.GettingAction;
-using ZalmeFen.Controls.ControlCanvas.Util;
 using ZalmeFen.Controls.ControlCanvas.Factory;
 
 
