@@ -22,8 +22,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Events
         public MouseButtons Button { get; private set; }
         public int Clicks { get; private set; }
         public int Delta { get; private set; }
-        public float X { get; private set; }
-        public float Y { get; private set; }
+        public float X { get; set; }
+        public float Y { get; set; }
         public Keys ModifierKeys { get; private set; }
         public bool Handled { get; set; }
     }

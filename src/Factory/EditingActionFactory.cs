@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gsi.Framework.Factory;
 using Gsi.Framework.Shapes;
 using Gsi.Framework.Shapes.Manipulator;
 using ZalmeFen.Controls.ControlCanvas.Editor;
@@ -45,7 +44,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Factory
             if (polyline != null)
             {
                 // The inserted rectangle carries the scalable manipulator until an edit breaks its shape.
-                if (polyline.Closed && polyline.Vertices.Count == 4 && Equals(polyline.Manipulator, ShapeFactory.GetManipulator(GsiManipulatorType.PolylineCimScalable)))
+                if (polyline.Closed && polyline.Vertices.Count == 4 && polyline.Manipulator != null && polyline.Manipulator.ManipulatorType == GsiManipulatorType.PolylineCimScalable)
                 {
                     return new RectangleEditingAction { EditingRectangle = polyline };
                 }

@@ -22,5 +22,6 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
         ShiftToToggle = 0x10,
         ShiftToRemove = 0x20,
         ClearSelectionWhenNothingSelected = 0x40,
+        ShiftToAdd = 0x80,
     }
 }

@@ -18,6 +18,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
         ClickOnNothingFiresSelected = 0x8,
         PressSelectAllKey = 0x10,
         PressDeselectAllKey = 0x20,
+        PressEnterKey = ClickOnNothingFiresSelected,
+        PressDoubleClickInsideTheShapeArea = ClickInsideTheShape,
+        WindowWithCrossingShapes = CrossingWindow,
         /// <summary>
         /// All leaves out ClickOnNothingFiresSelected, which must be added on its own when needed.
         /// </summary>
