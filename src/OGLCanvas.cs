@@ -30,7 +30,6 @@ using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using ZalmeFen.Controls.ControlCanvas.Native;
-using SemiconductorVisionAlgorithm;
 using Path = System.IO.Path;
 
 #endregion Using Statements

@@ -23,5 +23,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
         ShiftToRemove = 0x20,
         ClearSelectionWhenNothingSelected = 0x40,
         ShiftToAdd = 0x80,
+        MultipleSelectionEnabled = CrossingWindow,
+        ClickOnNothingFiresSelected = ClearSelectionWhenNothingSelected,
     }
 }
