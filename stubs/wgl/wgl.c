@@ -148,8 +148,22 @@ int SetPixelFormat(void *hdc, int format, const PIXELFORMATDESCRIPTOR *pfd)
     return ok;
 }
 
+/* Mesa's software GLX reads GL_FRONT as black after a swap, while the canvas reads the shown frame
+   from GL_FRONT (Save2Picture, layer snapshot): the frame is copied to the front buffer first. */
 int SwapBuffers(void *hdc)
 {
+    static PFNGLBLITFRAMEBUFFERPROC blit;
+    GLint viewport[4], read, draw;
+    if (!blit)
+        blit = (PFNGLBLITFRAMEBUFFERPROC)glXGetProcAddressARB((const GLubyte *)"glBlitFramebuffer");
+    glGetIntegerv(GL_VIEWPORT, viewport);
+    glGetIntegerv(GL_READ_BUFFER, &read);
+    glGetIntegerv(GL_DRAW_BUFFER, &draw);
+    glReadBuffer(GL_BACK);
+    glDrawBuffer(GL_FRONT);
+    blit(0, 0, viewport[2], viewport[3], 0, 0, viewport[2], viewport[3], GL_COLOR_BUFFER_BIT, GL_NEAREST);
+    glReadBuffer(read);
+    glDrawBuffer(draw);
     glXSwapBuffers(GetDisplay(), (Window)hdc);
     return 1;
 }
