@@ -125,7 +125,9 @@ namespace ZalmeFen.Controls.ControlCanvas
             {
                 AdjustCanvasPosition();
 
-                oglCanvas.UpdateViewport(false);
+                // Until a custom shape fits an image into the view, a real unit is one pixel; this
+                // also rebuilds the viewport.
+                oglCanvas.UpdateUnitRatio(oglCanvas.ClientRectangle.Width, oglCanvas.ClientRectangle.Height);
                 if (iActionReceiver != null)
                 {
                     iActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);

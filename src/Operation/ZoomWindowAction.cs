@@ -1,34 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
 using Gsi.Framework.Shapes;
 using ZalmeFen.Controls.ControlCanvas.Events;
 using ZalmeFen.Controls.ControlCanvas.Interface;
 using ZalmeFen.Controls.ControlCanvas.Model;
-using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
 
 namespace ZalmeFen.Controls.ControlCanvas.Operation
 {
     /// <summary>
-    /// Zooms the view to a window dragged with the left button; a drag of zero width or height
-    /// leaves the view as it is.
+    /// Zooms the view to a rectangle dragged with the left button.
     /// </summary>
     public class ZoomWindowAction : IAction
     {
         public event EventHandler<ActionResultEventArgs> ActionCompleted;
 
-        private readonly GsiPoint point1 = new GsiPoint();
-        private readonly GsiPoint point2 = new GsiPoint();
-        private bool dragging;
         private IActionReceiver iActReceiver;
-
-        #region IAction Members
+        private GsiPoint point1, point2;
 
         public void Draw(IShapeDraw graphics)
         {
-            if (dragging)
+            if (point1 != null)
             {
-                graphics.DrawNonDashedRectangle(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y),
-                    Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y),
+                graphics.DrawNonDashedRectangle(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y), Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y),
                     iActReceiver.Environment.SelectionWindowBorderColorInsideShapes, iActReceiver.Environment.SelectionWindowBackgroundColorInsideShapes);
             }
         }
@@ -62,38 +56,35 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
         {
             if (mouseEventArgs.Button == MouseButtons.Left)
             {
-                point1.Copy(mouseEventArgs.X, mouseEventArgs.Y);
-                point2.Copy(mouseEventArgs.X, mouseEventArgs.Y);
-                dragging = true;
+                point1 = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                point2 = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
                 mouseEventArgs.Handled = true;
             }
         }
 
         public void MouseMove(CanvasMouseEventArgs mouseEventArgs)
         {
-            if (dragging)
+            if (point1 != null)
             {
                 point2.Copy(mouseEventArgs.X, mouseEventArgs.Y);
+                mouseEventArgs.Handled = true;
                 iActReceiver.InvalidateView(InvalidateViewLevels.ActionLayers);
             }
-            mouseEventArgs.Handled = true;
         }
 
         public void MouseUp(CanvasMouseEventArgs mouseEventArgs)
         {
-            if (dragging && mouseEventArgs.Button == MouseButtons.Left)
+            if (point1 == null || mouseEventArgs.Button != MouseButtons.Left)
             {
-                point2.Copy(mouseEventArgs.X, mouseEventArgs.Y);
-                dragging = false;
-                mouseEventArgs.Handled = true;
-                // ZoomRectangle belongs to the canvas; it keeps the zoom within the environment's limits.
-                ((ICanvas)iActReceiver).ZoomRectangle(new GsiPoint(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y)),
-                    new GsiPoint(Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y)));
-                if (ActionCompleted != null)
-                {
-                    ActionCompleted(this, new ActionResultEventArgs());
-                }
+                return;
             }
+            point2.Copy(mouseEventArgs.X, mouseEventArgs.Y);
+            mouseEventArgs.Handled = true;
+            // The canvas fits the view to the rectangle; a zero-size rectangle leaves the view as it is.
+            ((ICanvas)iActReceiver).ZoomRectangle(new GsiPoint(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y)),
+                new GsiPoint(Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y)));
+            point1 = null;
+            ActionCompleted?.Invoke(this, new ActionResultEventArgs());
         }
 
         public void MouseWheel(CanvasMouseEventArgs mouseEventArgs)
@@ -102,12 +93,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
 
         public void Terminate()
         {
-            if (ActionCompleted != null)
-            {
-                ActionCompleted(this, new ActionResultEventArgs(terminated: true));
-            }
+            point1 = null;
+            iActReceiver.InvalidateView(InvalidateViewLevels.ActionLayers);
+            ActionCompleted?.Invoke(this, new ActionResultEventArgs(terminated: true));
         }
-
-        #endregion IAction Members
     }
 }
