@@ -18,6 +18,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         private static readonly MethodInfo onMouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly MethodInfo onMouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly MethodInfo onMouseUp = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo onMouseWheel = typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo onMouseDoubleClick = typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo onKeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
 
         public CanvasHost(int width = 400, int height = 300)
         {
@@ -63,6 +66,34 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             Move(p);
             Raise(onMouseDown, button, 1, p);
             Raise(onMouseUp, button, 1, p);
+        }
+
+        /// <summary>Press at from, move to to with the button held, release there.</summary>
+        public void Drag(Point from, Point to, MouseButtons button = MouseButtons.Left)
+        {
+            Move(from);
+            Raise(onMouseDown, button, 1, from);
+            Move(new Point((from.X + to.X) / 2, (from.Y + to.Y) / 2), button);
+            Move(to, button);
+            Raise(onMouseUp, button, 1, to);
+        }
+
+        public void DoubleClick(Point p)
+        {
+            Raise(onMouseDoubleClick, MouseButtons.Left, 2, p);
+        }
+
+        public void Wheel(Point p, int delta)
+        {
+            onMouseWheel.Invoke(View, new object[] { new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, delta) });
+            Pump();
+        }
+
+        /// <summary>A key press on the canvas; keyData may carry Control, Shift or Alt.</summary>
+        public void Key(Keys keyData)
+        {
+            onKeyDown.Invoke(View, new object[] { new KeyEventArgs(keyData) });
+            Pump();
         }
 
         /// <summary>The rendered client area, read back from the GL front buffer.</summary>
