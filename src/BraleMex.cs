@@ -100,6 +100,8 @@ namespace ZalmeFen.Controls.ControlCanvas
                 c.ActionCompleted += SelectionCompleted;
 
                 environment.EnvironmentChanged += CanvasEnviromentChanged;
+                // The selection rules start from the environment, not from the action's own defaults.
+                OnCanvasEnvironmentChanged();
                 oglCanvas.ViewportChanged += oglCanvas_ViewportChanged;
 
                 selectedShapeList = new PagedList<GsiShape>();
