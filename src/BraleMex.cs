@@ -875,7 +875,7 @@ namespace ZalmeFen.Controls.ControlCanvas
             else if (e.Delta < 0)
             {
                 // Mirrors the branch above: one notch backward (Delta -120) with a step of 1.25
-                // multiplies the factor by 1.25, and the result is clamped only at the minimum.
+                // multiplies the factor by 1.25.
                 newZoomFactor = (float)(lastZoomFactor * (Math.Pow(wheelZoomOut, (-1) * bitmapSideFactor * (e.Delta) / 120d)));
 
                 if (newZoomFactor < iCanvas.Environment.MinimumZoomFactor)
@@ -883,6 +883,10 @@ namespace ZalmeFen.Controls.ControlCanvas
                     newZoomFactor = iCanvas.Environment.MinimumZoomFactor;
                 }
             }
+
+            // Which branch zooms in depends on CanvasZoomDirection, so the result is kept within
+            // both limits.
+            newZoomFactor = Math.Min(Math.Max(newZoomFactor, iCanvas.Environment.MinimumZoomFactor), iCanvas.Environment.MaximumZoomFactor);
 
             // Keeps the real-world point under the mouse fixed while zooming: the origin is pulled
             // toward or pushed from e.X/e.Y by the ratio of new to old zoom. If the factor
@@ -2341,31 +2345,25 @@ namespace ZalmeFen.Controls.ControlCanvas
             // square view fits by width: the zoom is scaled by visible width over box width.
             if (shapeBoxWidth / shapeBoxHeight > clippingWidth / clippingHeight)
             {
-                //let the system calculate the center of the box
-                oglCanvas.ViewOriginX = shapeBox.Center.X;
-                oglCanvas.ViewOriginY = shapeBox.Center.Y;
-
                 float zoomFactorAtWidth = oglCanvas.ZoomFactor / shapeBoxWidth * (oglCanvas.ClippingRectangleRight - oglCanvas.ClippingRectangleLeft);
 
                 zoomFactorAtWidth = zoomFactorAtWidth > iCanvas.Environment.MaximumZoomFactor ? iCanvas.Environment.MaximumZoomFactor :
                     zoomFactorAtWidth < iCanvas.Environment.MinimumZoomFactor ? iCanvas.Environment.MinimumZoomFactor : zoomFactorAtWidth;
 
                 oglCanvas.ZoomFactor = zoomFactorAtWidth;
+                CentreViewOn(shapeBox.Center.X, shapeBox.Center.Y);
                 oglCanvas.UpdateViewport(false);
                 iActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
             }
             else
             {
-                //let the system calculate the center of the box
-                oglCanvas.ViewOriginX = shapeBox.Center.X;
-                oglCanvas.ViewOriginY = shapeBox.Center.Y;
-
                 float zoomFactorAtHeight = oglCanvas.ZoomFactor / shapeBoxHeight * (oglCanvas.ClippingRectangleTop - oglCanvas.ClippingRectangleBottom);
 
                 zoomFactorAtHeight = zoomFactorAtHeight > iCanvas.Environment.MaximumZoomFactor ? iCanvas.Environment.MaximumZoomFactor :
                     zoomFactorAtHeight < iCanvas.Environment.MinimumZoomFactor ? iCanvas.Environment.MinimumZoomFactor : zoomFactorAtHeight;
 
                 oglCanvas.ZoomFactor = zoomFactorAtHeight;
+                CentreViewOn(shapeBox.Center.X, shapeBox.Center.Y);
                 oglCanvas.UpdateViewport(false);
 
                 iActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
@@ -2425,15 +2423,13 @@ namespace ZalmeFen.Controls.ControlCanvas
                 //to zoom the drawing window horizontally
                 if ((shapeBoxWidth / shapeBoxHeight) > ((float)oglCanvas.ClientRectangle.Width / oglCanvas.ClientRectangle.Height))
                 {
-                    oglCanvas.ViewOriginX = (upperRightPoint.X + lowerLeftCorner.X) / 2;
-                    oglCanvas.ViewOriginY = (upperRightPoint.Y + lowerLeftCorner.Y) / 2;
-
                     float zoomFactorAtWidth = oglCanvas.ZoomFactor / shapeBoxWidth * (oglCanvas.ClippingRectangleRight - oglCanvas.ClippingRectangleLeft);
 
                     zoomFactorAtWidth = zoomFactorAtWidth > iCanvas.Environment.MaximumZoomFactor ? iCanvas.Environment.MaximumZoomFactor :
                         zoomFactorAtWidth < iCanvas.Environment.MinimumZoomFactor ? iCanvas.Environment.MinimumZoomFactor : zoomFactorAtWidth;
 
                     oglCanvas.ZoomFactor = zoomFactorAtWidth;
+                    CentreViewOn((upperRightPoint.X + lowerLeftCorner.X) / 2, (upperRightPoint.Y + lowerLeftCorner.Y) / 2);
                     oglCanvas.UpdateViewport(false);
 
                     iActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
@@ -2441,9 +2437,6 @@ namespace ZalmeFen.Controls.ControlCanvas
                 }
                 else  //to zoom the drawing window vertically
                 {
-                    oglCanvas.ViewOriginX = (upperRightPoint.X + lowerLeftCorner.X) / 2;
-                    oglCanvas.ViewOriginY = (upperRightPoint.Y + lowerLeftCorner.Y) / 2;
-
                     float zoomFactorAtHeight = oglCanvas.ZoomFactor / shapeBoxHeight *
                                                (oglCanvas.ClippingRectangleTop - oglCanvas.ClippingRectangleBottom);
 
@@ -2451,12 +2444,23 @@ namespace ZalmeFen.Controls.ControlCanvas
                         zoomFactorAtHeight < iCanvas.Environment.MinimumZoomFactor ? iCanvas.Environment.MinimumZoomFactor : zoomFactorAtHeight;
 
                     oglCanvas.ZoomFactor = zoomFactorAtHeight;
+                    CentreViewOn((upperRightPoint.X + lowerLeftCorner.X) / 2, (upperRightPoint.Y + lowerLeftCorner.Y) / 2);
                     oglCanvas.UpdateViewport(false);
 
                     iActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
                     InvalidateCanvas();
                 }
             }
+        }
+
+        /// <summary>
+        /// The view origin is the top-left corner, so it is moved until the real point shows at
+        /// the centre of the view at the current zoom.
+        /// </summary>
+        private void CentreViewOn(float x, float y)
+        {
+            oglCanvas.ViewOriginX += x - (oglCanvas.ClippingRectangleLeft + oglCanvas.ClippingRectangleRight) / 2;
+            oglCanvas.ViewOriginY += y - (oglCanvas.ClippingRectangleBottom + oglCanvas.ClippingRectangleTop) / 2;
         }
 
         public void ZoomWindow()

@@ -80,14 +80,14 @@ namespace ZalmeFen.Controls.ControlCanvas
         }
 
         /// <summary>
-        /// The clipping edges are the view origin plus or minus half the client size divided by the
-        /// zoom, with no unit scale applied. At zoom 2, a 600 pixel high client and origin Y 100,
-        /// the top is 100 + 600 / 2 / 2 = 250 and the bottom is -50.
+        /// The clipping edges are the real coordinates of the client corners, as ToReal gives
+        /// them: the view origin is the top-left corner and real Y grows downward, so Top is the
+        /// largest Y, at the bottom row.
         /// </summary>
-        public float ClippingRectangleTop => viewOriginY + ClientRectangle.Height / 2f / EffectiveZoomFactor;
-        public float ClippingRectangleBottom => viewOriginY - ClientRectangle.Height / 2f / EffectiveZoomFactor;
-        public float ClippingRectangleLeft => viewOriginX - ClientRectangle.Width / 2f / EffectiveZoomFactor;
-        public float ClippingRectangleRight => viewOriginX + ClientRectangle.Width / 2f / EffectiveZoomFactor;
+        public float ClippingRectangleTop => ToReal(0, ClientRectangle.Height).Y;
+        public float ClippingRectangleBottom => ToReal(0, 0).Y;
+        public float ClippingRectangleLeft => ToReal(0, 0).X;
+        public float ClippingRectangleRight => ToReal(ClientRectangle.Width, 0).X;
 
         /// <summary>
         ///  真实坐标系与屏幕坐标系单位转换，激活要绘图的控件时自动更新

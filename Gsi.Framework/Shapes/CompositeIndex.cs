@@ -16,13 +16,21 @@ namespace Gsi.Framework.Shapes
         public int ShapeIndex { get; }
     }
 
-    /// <summary>Finds shapes' positions in a document as it was when the searcher was created.</summary>
+    /// <summary>Finds shapes' positions in a document; a shape not indexed yet is looked for again in the document as it is now.</summary>
     public class ShapeCompositeIndexSearcher
     {
         private readonly Dictionary<GsiShape, CompositeIndex> indices = new Dictionary<GsiShape, CompositeIndex>();
+        private readonly ShapeDocument document;
 
         public ShapeCompositeIndexSearcher(ShapeDocument document)
         {
+            this.document = document;
+            Index();
+        }
+
+        private void Index()
+        {
+            indices.Clear();
             for (int l = 0; l < document.LayerList.Count; l++)
             {
                 var shapes = document.LayerList[l].ShapeList;
@@ -36,6 +44,11 @@ namespace Gsi.Framework.Shapes
         /// <summary>The shape's position, or null when it is not in the document.</summary>
         public CompositeIndex FindShapeIndex(GsiShape shape)
         {
+            if (!indices.ContainsKey(shape))
+            {
+                Index();
+            }
+
             return indices.TryGetValue(shape, out var index) ? index : null;
         }
     }
