@@ -366,7 +366,7 @@ new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         public void OpenImage(string path)
         {
-            var img = ImageProcess.GetBitmap(path, CustomShape.MaxSize);
+            CustomShape.Image = ImageProcess.GetBitmap(path, CustomShape.MaxSize);
         }
         public void ShowString(float x, float y, string text)
         {

@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using SemiconductorVisionAlgorithm;
+using SemiCalib = SemiconductorVisionAlgorithm.SemiCalib;
 using Point = System.Windows.Point;
 using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;
@@ -200,6 +201,10 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             get => (string)GetValue(CameraIDProperty);
             set => SetValue(CameraIDProperty, value);
         }
+        /// <summary>
+        /// Unit appended to measured values; its default matches the calibrated scale in mm.
+        /// </summary>
+        public string ScaleUnit { get; set; } = "mm";
 
         public static readonly DependencyProperty MouseXProperty =
             DependencyProperty.Register(nameof(MouseX), typeof(double), typeof(DesignPanel), new PropertyMetadata(0.0));

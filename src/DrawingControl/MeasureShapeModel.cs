@@ -170,9 +170,9 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             double length = Math.Sqrt(Math.Pow(width, 2) + Math.Pow(height, 2));
 
 
-            // The unit comes from the panel property, which may differ from the panel argument
+            // The unit comes from the Panel property, which may differ from the panel argument
             // used above.
-            Text = $"  Length: {length:N3}{this.panel.ScaleUnit}\n  Width:   {width:N3}{this.panel.ScaleUnit}\n  Height:  {height:N3}{this.panel.ScaleUnit}";
+            Text = $"  Length: {length:N3}{Panel.ScaleUnit}\n  Width:   {width:N3}{Panel.ScaleUnit}\n  Height:  {height:N3}{Panel.ScaleUnit}";
             // The ratios are stored after the text so TextPosX and TextPosY, raised next, use the
             // current values.
             this.WidthRatio = panel.WidthRatio;
@@ -200,6 +200,14 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         protected override void RaisePropertyChanged(string propertyName)
         {
             base.RaisePropertyChanged(propertyName);
+        }
+
+        /// <summary>
+        /// Reports a measured value of the given item kind to the vision algorithm.
+        /// </summary>
+        private void character_for_algorithm(DrawingReportItem item, string value)
+        {
+            CalibManager.Instance.character_for_algorithm(item.ToString(), value);
         }
     }
 }

@@ -82,16 +82,15 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         protected override void OnRender(DrawingContext drawingContext)
         {
             // Angle is in radians and is turned into degrees with its sign flipped. For example,
-            // 0.5 rad becomes a rotation of about -28.65°. The pivot is the scaled centre, and its
-            // Y is divided by WidthRatio.
-            drawingContext.PushTransform(new RotateTransform(-Angle * 180 / Math.PI, CenterX / WidthRatio, CenterY / WidthRatio));
+            // 0.5 rad becomes a rotation of about -28.65°. The pivot is the scaled centre.
+            drawingContext.PushTransform(new RotateTransform(-Angle * 180 / Math.PI, CenterX / WidthRatio, CenterY / HeightRatio));
             // This shift moves the rectangle's corner from the centre to the top-left, so the box
             // is drawn around the centre.
             drawingContext.PushTransform(new TranslateTransform(-HalfWidth / WidthRatio, -HalfHeigth / HeightRatio));
 
             // Width and height are twice the half sizes. For example, HalfWidth=10 with
-            // WidthRatio=1 gives a width of 20, and the position's Y uses WidthRatio.
-            Rect rect = new Rect(CenterX / WidthRatio, CenterY / WidthRatio, HalfWidth / WidthRatio * 2, HalfHeigth / HeightRatio * 2);
+            // WidthRatio=1 gives a width of 20.
+            Rect rect = new Rect(CenterX / WidthRatio, CenterY / HeightRatio, HalfWidth / WidthRatio * 2, HalfHeigth / HeightRatio * 2);
             // No fill is used; only the outline is drawn, with a line width scaled by WidthRatio.
             drawingContext.DrawRectangle(null, new Pen(FillColor, GetScaledLineWidth(0.2, WidthRatio)), rect);
 

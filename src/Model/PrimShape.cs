@@ -1,4 +1,3 @@
-using ZalmeFen.Controls.ControlCanvas.Enums;
 using ZalmeFen.Controls.ControlCanvas.Model;
 
 namespace ZalmeFen.Controls.ControlCanvas.Model
