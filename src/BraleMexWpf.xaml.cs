@@ -44,7 +44,7 @@ namespace ZalmeFen.Controls.ControlCanvas
             // 캔버스 초기화
             Canvas = new BraleMex();
             // The Windows Forms canvas lives inside the WindowsFormsHost declared in the XAML.
-            winhost.SetChild((Canvas as BraleMex));
+            winhost.Child = Canvas as BraleMex;
 
             CustomShape = new CameraCustomShape();
             Canvas.AddCustomShape(CustomShape); // 커스텀 도형 추가
