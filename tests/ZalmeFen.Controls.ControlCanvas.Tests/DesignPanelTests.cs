@@ -11,33 +11,51 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
 {
     public class DesignPanelTests
     {
+        private static string SavePicture(Color color, int width, int height)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
+            using (var source = new Bitmap(width, height))
+            {
+                using (var graphics = Graphics.FromImage(source))
+                {
+                    graphics.Clear(color);
+                }
+                source.Save(path, ImageFormat.Png);
+            }
+            return path;
+        }
+
         [Theory]
         [InlineData(50, 50, 25)]    // larger than maxSize: scaled down, aspect kept
         [InlineData(400, 200, 100)] // already fits: size kept
         public void GetBitmapFitsPictureIntoMaxSize(int maxSize, int width, int height)
         {
-            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
-            using (var source = new Bitmap(200, 100))
+            var path = SavePicture(Color.Red, 200, 100);
+            using (var bitmap = ImageProcess.GetBitmap(path, maxSize))
             {
-                using (var graphics = Graphics.FromImage(source))
-                {
-                    graphics.Clear(Color.Red);
-                }
-                source.Save(path, ImageFormat.Png);
+                Assert.Equal(new Size(width, height), bitmap.Size);
+                Assert.Equal(PixelFormat.Format32bppArgb, bitmap.PixelFormat);
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(width / 2, height / 2).ToArgb());
             }
-            try
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void CameraShapeShowsTheOpenedPicture()
+        {
+            // The OpenImage path of the WPF wrapper, on a hosted canvas: load, fit, hand to the shape.
+            var path = SavePicture(Color.Red, 100, 80);
+            using (var host = new CanvasHost())
             {
-                using (var bitmap = ImageProcess.GetBitmap(path, maxSize))
-                {
-                    Assert.Equal(new Size(width, height), bitmap.Size);
-                    Assert.Equal(PixelFormat.Format32bppArgb, bitmap.PixelFormat);
-                    Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(width / 2, height / 2).ToArgb());
-                }
+                var camera = new CameraCustomShape();
+                host.Canvas.AddCustomShape(camera);
+                Point inside = host.ToPixel(50, 40);
+                Color before = host.Snapshot().GetPixel(inside.X, inside.Y);
+                camera.Image = ImageProcess.GetBitmap(path, camera.MaxSize);
+                Assert.NotEqual(before.ToArgb(), Color.Red.ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), host.Snapshot().GetPixel(inside.X, inside.Y).ToArgb());
             }
-            finally
-            {
-                File.Delete(path);
-            }
+            File.Delete(path);
         }
 
         [Fact]
