@@ -114,8 +114,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             Assert.All(Enumerable.Range(0, hatchData.Length / 4), i => Assert.Equal(10f, Math.Abs(hatchData[i * 4 + 2] - hatchData[i * 4]), 3));
             var textData = new GsiSimpleText { TextString = "H", TextHeight = 1 }.GetLoadedData();
             Assert.True(textData.Length > 0 && textData.Length % 4 == 0);
-            // Glyphs stand above the baseline: y < 0 with y growing downward, about cap height in 1/1000 units.
-            Assert.InRange(textData.Where((v, i) => i % 2 == 1).Min(), -900, -500);
+            // Glyphs stand above the baseline (y grows downward), about cap height tall in 1/1000 units;
+            // where the font places its baseline differs between fonts.
+            var ys = textData.Where((v, i) => i % 2 == 1).ToList();
+            Assert.True(ys.Max() <= 10);
+            Assert.InRange(ys.Max() - ys.Min(), 500, 900);
         }
 
         [Fact]
