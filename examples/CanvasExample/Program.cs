@@ -46,7 +46,7 @@ namespace CanvasExample
                 Item("Angle", () => Get(canvas.CreateAngleGettingAction(), a => "Angle: " + (a.AcquiredAngle * 180 / Math.PI) + " deg")));
             if (fileName != null)
             {
-                Load += (s, e) => canvas.OpenDocument(fileName);
+                Shown += (s, e) => canvas.OpenDocument(fileName);
             }
         }
 
