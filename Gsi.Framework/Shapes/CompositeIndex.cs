@@ -16,7 +16,7 @@ namespace Gsi.Framework.Shapes
         public int ShapeIndex { get; }
     }
 
-    /// <summary>Finds shapes' positions in a document; a shape not indexed yet is looked for again in the document as it is now.</summary>
+    /// <summary>Finds shapes' positions in a document; rescans it when a shape is missing or has moved since the last scan.</summary>
     public class ShapeCompositeIndexSearcher
     {
         private readonly Dictionary<GsiShape, CompositeIndex> indices = new Dictionary<GsiShape, CompositeIndex>();
@@ -25,10 +25,10 @@ namespace Gsi.Framework.Shapes
         public ShapeCompositeIndexSearcher(ShapeDocument document)
         {
             this.document = document;
-            Index();
+            Scan();
         }
 
-        private void Index()
+        private void Scan()
         {
             indices.Clear();
             for (int l = 0; l < document.LayerList.Count; l++)
@@ -41,15 +41,21 @@ namespace Gsi.Framework.Shapes
             }
         }
 
+        private bool IsAt(GsiShape shape, CompositeIndex index)
+        {
+            return index.LayerIndex < document.LayerList.Count && index.ShapeIndex < document.LayerList[index.LayerIndex].ShapeList.Count
+                && document.LayerList[index.LayerIndex].ShapeList[index.ShapeIndex] == shape;
+        }
+
         /// <summary>The shape's position, or null when it is not in the document.</summary>
         public CompositeIndex FindShapeIndex(GsiShape shape)
         {
-            if (!indices.ContainsKey(shape))
+            if (!indices.TryGetValue(shape, out var index) || !IsAt(shape, index))
             {
-                Index();
+                Scan();
+                indices.TryGetValue(shape, out index);
             }
-
-            return indices.TryGetValue(shape, out var index) ? index : null;
+            return index;
         }
     }
 }

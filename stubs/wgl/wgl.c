@@ -27,7 +27,6 @@ typedef struct
 } PIXELFORMATDESCRIPTOR;
 
 enum { PFD_DOUBLEBUFFER = 1, PFD_DRAW_TO_WINDOW = 4, PFD_SUPPORT_OPENGL = 0x20, PFD_TYPE_COLORINDEX = 1 };
-enum { WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, MK_LBUTTON = 1 };
 
 static Display *display;
 /* Pixel format chosen per window by SetPixelFormat. */
@@ -218,34 +217,10 @@ int FreeLibrary(void *module)
 }
 
 /*
- * The left-button mouse messages become X pointer events on the window (lParam packs the signed
- * 16-bit x and y); Mono's event loop turns them back into the same window messages. The events are
- * queued, so unlike Windows this returns before the control has handled them. Other messages are
- * not delivered and return 0.
+ * Under Mono no Win32 message queue stands behind a window, so the messages the code sends (the
+ * text box's simulated left-button clicks that select its text) are not delivered. Returns 0.
  */
 long SendMessage(void *hwnd, unsigned int msg, long wParam, long lParam)
 {
-    Display *dpy = GetDisplay();
-    XEvent event;
-    if (!dpy || msg < WM_MOUSEMOVE || msg > WM_LBUTTONUP)
-        return 0;
-    memset(&event, 0, sizeof event);
-    event.xbutton.type = msg == WM_MOUSEMOVE ? MotionNotify : msg == WM_LBUTTONDOWN ? ButtonPress : ButtonRelease;
-    event.xbutton.display = dpy;
-    event.xbutton.window = (Window)hwnd;
-    event.xbutton.root = DefaultRootWindow(dpy);
-    event.xbutton.x = (short)(lParam & 0xFFFF);
-    event.xbutton.y = (short)((lParam >> 16) & 0xFFFF);
-    event.xbutton.same_screen = True;
-    event.xbutton.time = CurrentTime;
-    if (msg == WM_MOUSEMOVE)
-        event.xmotion.state = (wParam & MK_LBUTTON) ? Button1Mask : 0;
-    else
-    {
-        event.xbutton.button = Button1;
-        event.xbutton.state = msg == WM_LBUTTONUP ? Button1Mask : 0;
-    }
-    XSendEvent(dpy, (Window)hwnd, True, NoEventMask, &event);
-    XFlush(dpy);
     return 0;
 }
