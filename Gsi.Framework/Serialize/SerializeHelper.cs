@@ -39,6 +39,26 @@ namespace Gsi.Framework.Serialize
             return new GsiPoint(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
         }
 
+        internal static void WritePoints(BinaryWriter writer, ICollection<GsiPoint> points)
+        {
+            writer.Write(points.Count);
+            foreach (var point in points)
+            {
+                WritePoint(writer, point);
+            }
+        }
+
+        internal static List<GsiPoint> ReadPoints(BinaryReader reader)
+        {
+            int count = reader.ReadInt32();
+            var points = new List<GsiPoint>(count);
+            for (int i = 0; i < count; i++)
+            {
+                points.Add(ReadPoint(reader));
+            }
+            return points;
+        }
+
         /// <summary>Writes a shape as its type tag and body.</summary>
         internal static void WriteShape(BinaryWriter writer, GsiShape shape, float version)
         {

@@ -106,18 +106,12 @@ namespace Gsi.Framework.Shapes
 
         protected override void WriteData(BinaryWriter writer, float version)
         {
-            writer.Write(ControlPoints.Count);
-            ControlPoints.ForEach(p => SerializeHelper.WritePoint(writer, p));
+            SerializeHelper.WritePoints(writer, ControlPoints);
         }
 
         protected override void ReadData(BinaryReader reader, float version)
         {
-            int count = reader.ReadInt32();
-            ControlPoints = new List<GsiPoint>(count);
-            for (int i = 0; i < count; i++)
-            {
-                ControlPoints.Add(SerializeHelper.ReadPoint(reader));
-            }
+            ControlPoints = SerializeHelper.ReadPoints(reader);
         }
 
         private static double Sq(double v)

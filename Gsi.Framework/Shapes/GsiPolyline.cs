@@ -49,19 +49,13 @@ namespace Gsi.Framework.Shapes
         protected override void WriteData(BinaryWriter writer, float version)
         {
             writer.Write(Closed);
-            writer.Write(Vertices.Count);
-            Vertices.ForEach(p => SerializeHelper.WritePoint(writer, p));
+            SerializeHelper.WritePoints(writer, Vertices);
         }
 
         protected override void ReadData(BinaryReader reader, float version)
         {
             Closed = reader.ReadBoolean();
-            int count = reader.ReadInt32();
-            Vertices = new List<GsiPoint>(count);
-            for (int i = 0; i < count; i++)
-            {
-                Vertices.Add(SerializeHelper.ReadPoint(reader));
-            }
+            Vertices = SerializeHelper.ReadPoints(reader);
         }
     }
 }
