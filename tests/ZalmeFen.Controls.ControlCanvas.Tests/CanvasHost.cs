@@ -47,6 +47,21 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             return new Point((int)Math.Round(p.X), (int)Math.Round(p.Y));
         }
 
+        /// <summary>A line between two pixel positions, in the inserting colour, not yet in the document.</summary>
+        public GsiLine NewLine(int x1, int y1, int x2, int y2)
+        {
+            var receiver = (IActionReceiver)Canvas;
+            return new GsiLine { StartPoint = receiver.ToReal(x1, y1), EndPoint = receiver.ToReal(x2, y2), Color = Canvas.Environment.InsertingShapeColor };
+        }
+
+        /// <summary>Adds a line between two pixel positions to the document.</summary>
+        public GsiLine AddLine(int x1, int y1, int x2, int y2)
+        {
+            GsiLine line = NewLine(x1, y1, x2, y2);
+            Canvas.AddNewShapes(line);
+            return line;
+        }
+
         public void Pump()
         {
             for (int i = 0; i < 5; i++)

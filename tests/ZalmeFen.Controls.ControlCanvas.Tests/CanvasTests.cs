@@ -11,14 +11,6 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
 {
     public class CanvasTests
     {
-        private static GsiLine AddLine(CanvasHost host, Point from, Point to)
-        {
-            var receiver = (IActionReceiver)host.Canvas;
-            var line = new GsiLine { StartPoint = receiver.ToReal(from.X, from.Y), EndPoint = receiver.ToReal(to.X, to.Y), Color = host.Canvas.Environment.InsertingShapeColor };
-            host.Canvas.AddNewShapes(line);
-            return line;
-        }
-
         [Fact]
         public void CanvasDrawsItsDocument()
         {
@@ -26,7 +18,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             {
                 // GL rows count from the bottom, the snapshot is flipped back to rows from the top.
                 Color background = host.Snapshot().GetPixel(200, 150);
-                AddLine(host, new Point(50, 150), new Point(350, 150));
+                host.AddLine(50, 150, 350, 150);
                 Bitmap shot = host.Snapshot();
                 Assert.Contains(Enumerable.Range(148, 5), y => shot.GetPixel(200, y) != background);
                 Assert.Equal(background, shot.GetPixel(200, 100));
@@ -39,7 +31,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             string file = Path.GetTempFileName();
             using (var host = new CanvasHost())
             {
-                GsiLine line = AddLine(host, new Point(10, 20), new Point(300, 200));
+                GsiLine line = host.AddLine(10, 20, 300, 200);
                 host.Canvas.SaveDocument(file);
                 host.Canvas.Document = new ShapeDocument();
                 host.Canvas.OpenDocument(file);

@@ -19,18 +19,6 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             return ((IActionReceiver)host.Canvas).ToReal(x, y);
         }
 
-        private static GsiLine NewLine(CanvasHost host, int x1, int y1, int x2, int y2)
-        {
-            return new GsiLine { StartPoint = Real(host, x1, y1), EndPoint = Real(host, x2, y2) };
-        }
-
-        private static GsiLine Line(CanvasHost host, int x1, int y1, int x2, int y2)
-        {
-            GsiLine line = NewLine(host, x1, y1, x2, y2);
-            host.Canvas.AddNewShapes(line);
-            return line;
-        }
-
         /// <summary>Start and end of every line in the document, in pixels, in document order.</summary>
         private static Point[] Ends(CanvasHost host)
         {
@@ -52,8 +40,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 var deleted = new List<ShapeEventArgs>();
                 host.Canvas.ShapesAdded += (s, e) => added.Add(e);
                 host.Canvas.ShapesDeleted += (s, e) => deleted.Add(e);
-                GsiLine kept = Line(host, 10, 10, 100, 10);
-                var pair = new List<GsiShape> { NewLine(host, 10, 50, 100, 50), NewLine(host, 10, 90, 100, 90) };
+                GsiLine kept = host.AddLine(10, 10, 100, 10);
+                var pair = new List<GsiShape> { host.NewLine(10, 50, 100, 50), host.NewLine(10, 90, 100, 90) };
                 host.Canvas.AddNewShapes(pair);
 
                 Assert.Equal(new[] { 1, 2 }, added.Select(e => e.Shapes.Count));
@@ -69,12 +57,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine locked = Line(host, 10, 10, 100, 10);
+                GsiLine locked = host.AddLine(10, 10, 100, 10);
                 locked.ShapeFlag |= GsiShapeFlag.Locked;
-                GsiLine free = Line(host, 10, 50, 100, 50);
+                GsiLine free = host.AddLine(10, 50, 100, 50);
                 host.Canvas.DeleteShapes(new GsiShape[] { locked, free });
                 Assert.Same(locked, host.Canvas.Document.Single());
-                Assert.Throws<ArgumentException>(() => host.Canvas.DeleteShapes(new GsiShape[] { NewLine(host, 0, 0, 5, 5) }));
+                Assert.Throws<ArgumentException>(() => host.Canvas.DeleteShapes(new GsiShape[] { host.NewLine(0, 0, 5, 5) }));
             }
         }
 
@@ -83,7 +71,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 100, 150, 300, 150);
+                GsiLine line = host.AddLine(100, 150, 300, 150);
                 int changed = 0;
                 host.Canvas.ShapePropertyChanged += (s, e) => changed += e.Shapes.Count(x => x == line);
                 // Under Mono a move with the focused value boxes shown hangs in TextBoxBase's scroll timer.
@@ -107,8 +95,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine a = Line(host, 50, 100, 150, 100);
-                GsiLine b = Line(host, 50, 200, 150, 200);
+                GsiLine a = host.AddLine(50, 100, 150, 100);
+                GsiLine b = host.AddLine(50, 200, 150, 200);
                 host.Canvas.SelectShapes(new GsiShape[] { a, b });
                 host.Drag(new Point(80, 100), new Point(110, 80));
                 Assert.Equal(Pts(80, 80, 180, 80, 80, 180, 180, 180), Ends(host));
@@ -123,7 +111,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 100, 150, 300, 150);
+                GsiLine line = host.AddLine(100, 150, 300, 150);
                 host.Canvas.SelectShapes(new[] { line });
                 // The handle sits two hotspot sizes right of the middle; a click straight above the middle is 90 degrees.
                 host.Click(new Point(220, 150));
@@ -137,7 +125,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 100, 150, 300, 150);
+                GsiLine line = host.AddLine(100, 150, 300, 150);
                 int changed = 0;
                 host.Canvas.ShapePropertyChanged += (s, e) => changed++;
                 host.Canvas.SelectShapes(new[] { line });
@@ -154,7 +142,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 100, 150, 300, 150);
+                GsiLine line = host.AddLine(100, 150, 300, 150);
                 host.Canvas.Environment.NudgeDistanceInReal = 2;
                 host.Canvas.Environment.NudgeDistanceInPixels = 5;
                 host.Canvas.SelectShapes(new[] { line });
@@ -174,8 +162,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine a = Line(host, 10, 10, 100, 10);
-                GsiLine b = Line(host, 10, 50, 100, 50);
+                GsiLine a = host.AddLine(10, 10, 100, 10);
+                GsiLine b = host.AddLine(10, 50, 100, 50);
                 var deleted = new List<GsiShape>();
                 host.Canvas.ShapesDeleted += (s, e) => deleted.AddRange(e.Shapes);
                 host.Canvas.SelectShapes(new[] { a });
@@ -212,7 +200,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 100, 150, 300, 150);
+                GsiLine line = host.AddLine(100, 150, 300, 150);
                 host.Canvas.SelectShapes(new[] { line });
                 host.Canvas.Copy();
                 host.Canvas.Paste();
@@ -233,8 +221,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine a = Line(host, 10, 10, 100, 10);
-                GsiLine b = Line(host, 10, 50, 100, 50);
+                GsiLine a = host.AddLine(10, 10, 100, 10);
+                GsiLine b = host.AddLine(10, 50, 100, 50);
                 host.Canvas.SelectShapes(new[] { a });
                 ((ICanvas)host.Canvas).Delete();
                 host.Canvas.SelectShapes(new[] { b });
@@ -254,7 +242,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                Line(host, 100, 150, 300, 150);
+                host.AddLine(100, 150, 300, 150);
                 host.Click(new Point(140, 150));
                 host.Click(new Point(300, 150));
                 host.Key(Keys.Escape);
@@ -269,7 +257,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine line = Line(host, 10, 10, 100, 10);
+                GsiLine line = host.AddLine(10, 10, 100, 10);
                 host.Canvas.Environment.AllowDeletion = false;
                 host.Canvas.SelectShapes(new[] { line });
                 host.Key(Keys.Delete);

@@ -22,13 +22,6 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             return ((IActionReceiver)host.Canvas).ToReal(p.X, p.Y);
         }
 
-        private static GsiLine AddLine(CanvasHost host, int x1, int y1, int x2, int y2)
-        {
-            var line = new GsiLine { StartPoint = Real(host, new Point(x1, y1)), EndPoint = Real(host, new Point(x2, y2)) };
-            host.Canvas.AddNewShapes(line);
-            return line;
-        }
-
         /// <summary>
         /// Holds or releases Shift/Ctrl as Control.ModifierKeys reports them: under Mono that is the key
         /// state table of the X11 keyboard driver, which a real key press would set.
@@ -208,9 +201,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine a = AddLine(host, 50, 100, 350, 100);
-                AddLine(host, 50, 110, 350, 110);
-                GsiLine hidden = AddLine(host, 50, 200, 350, 200);
+                GsiLine a = host.AddLine(50, 100, 350, 100);
+                host.AddLine(50, 110, 350, 110);
+                GsiLine hidden = host.AddLine(50, 200, 350, 200);
                 hidden.ShapeFlag = GsiShapeFlag.Hidden;
                 IList<GsiShape> reported = null;
                 host.Canvas.ShapesSelected += (s, e) => reported = e.Shapes;
@@ -231,8 +224,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             using (var host = new CanvasHost())
             {
                 host.Canvas.Environment.SelectionMethod = CanvasSelectionMethods.ClickOnTheShape | CanvasSelectionMethods.CrossingWindow | shiftRule;
-                GsiLine a = AddLine(host, 50, 100, 350, 100);
-                GsiLine b = AddLine(host, 50, 200, 350, 200);
+                GsiLine a = host.AddLine(50, 100, 350, 100);
+                GsiLine b = host.AddLine(50, 200, 350, 200);
 
                 host.Click(new Point(120, 100));
                 ClickWith(host, Keys.Shift, new Point(120, 200));
@@ -250,9 +243,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine inside = AddLine(host, 100, 100, 200, 100);
-                AddLine(host, 150, 150, 380, 150);
-                AddLine(host, 100, 280, 200, 280);
+                GsiLine inside = host.AddLine(100, 100, 200, 100);
+                host.AddLine(150, 150, 380, 150);
+                host.AddLine(100, 280, 200, 280);
                 Point left = new Point(80, 80), right = new Point(300, 200);
 
                 host.Drag(rightToLeft ? right : left, rightToLeft ? left : right);
@@ -266,10 +259,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                GsiLine a = AddLine(host, 50, 50, 350, 50);
-                GsiLine b = AddLine(host, 50, 100, 350, 100);
-                AddLine(host, 50, 150, 350, 150).ShapeFlag = GsiShapeFlag.Hidden;
-                AddLine(host, 50, 200, 350, 200).ShapeFlag = GsiShapeFlag.NonSelectable;
+                GsiLine a = host.AddLine(50, 50, 350, 50);
+                GsiLine b = host.AddLine(50, 100, 350, 100);
+                host.AddLine(50, 150, 350, 150).ShapeFlag = GsiShapeFlag.Hidden;
+                host.AddLine(50, 200, 350, 200).ShapeFlag = GsiShapeFlag.NonSelectable;
                 IList<GsiShape> reported = null;
                 host.Canvas.ShapesSelected += (s, e) => reported = e.Shapes;
 
