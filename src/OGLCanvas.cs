@@ -410,6 +410,21 @@ namespace ZalmeFen.Controls.ControlCanvas
 
         #region Protected Methods
 
+        // The arrow keys nudge the selection, so the canvas takes them (with any modifier) instead
+        // of letting them move the focus.
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Left:
+                case Keys.Right:
+                case Keys.Up:
+                case Keys.Down:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             try

@@ -20,8 +20,8 @@ namespace Gsi.Framework.Shapes
 
         public GsiShapeFlag ShapeFlag { get; set; }
 
-        /// <summary>Packed ARGB colour.</summary>
-        public int Color { get; set; } = GsiColor.Black;
+        /// <summary>Packed ARGB colour; white by default, to show on the canvas's default black background.</summary>
+        public int Color { get; set; } = GsiColor.White;
 
         /// <summary>Line width in real units; 0 keeps the current width.</summary>
         public float Thickness { get; set; }

@@ -7,7 +7,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Events
     /// </summary>
     public class ActionResultEventArgs : EventArgs
     {
-        public ActionResultEventArgs(bool terminated = false, bool keepSelectedShapes = false)
+        public ActionResultEventArgs(bool terminated = false, bool keepSelectedShapes = true)
         {
             TerminationOccurred = terminated;
             KeepSelectedShapes = keepSelectedShapes;

@@ -104,9 +104,17 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             Pump();
         }
 
-        /// <summary>A key press on the canvas; keyData may carry Control, Shift or Alt.</summary>
+        /// <summary>
+        /// A key press on the canvas; keyData may carry Control, Shift or Alt. As in the message loop, the view's
+        /// pre-processing comes first: a key it leaves to the dialog (arrow keys that are no input keys) never reaches OnKeyDown.
+        /// </summary>
         public void Key(Keys keyData)
         {
+            Message message = Message.Create(View.Handle, 0x0100 /* WM_KEYDOWN */, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
+            if (View.PreProcessControlMessage(ref message) == PreProcessControlState.MessageProcessed)
+            {
+                return;
+            }
             onKeyDown.Invoke(View, new object[] { new KeyEventArgs(keyData) });
             Pump();
         }

@@ -84,6 +84,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 host.Click(new Point(320, 200));
                 Assert.Equal(Pts(100, 150, 320, 200), Ends(host));
                 Assert.Equal(1, changed);
+                // The line stays in editing: its moved end hotspot is picked again without a new selection.
+                host.Click(new Point(320, 200));
+                host.Click(new Point(340, 220));
+                Assert.Equal(Pts(100, 150, 340, 220), Ends(host));
+                host.Canvas.UndoRedoStack.Undo();
+                Assert.Equal(Pts(100, 150, 320, 200), Ends(host));
                 host.Canvas.UndoRedoStack.Undo();
                 Assert.Equal(Pts(100, 150, 300, 150), Ends(host));
                 Assert.False(host.Canvas.UndoRedoStack.CanUndo);

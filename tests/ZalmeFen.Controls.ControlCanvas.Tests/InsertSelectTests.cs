@@ -72,9 +72,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
+                Color background = host.Snapshot().GetPixel(120, 80);
                 GsiDot dot = Insert<GsiDot>(host, InsertingAction.Dot, new Point(120, 80));
                 GsiPoint at = Real(host, new Point(120, 80));
                 Assert.Equal(new[] { at.X, at.Y }, new[] { dot.X, dot.Y });
+                // Redone, unselected: the dot (a cross about the point) in its own colour shows on the background.
+                host.Canvas.UndoRedoStack.Redo();
+                Bitmap shot = host.Snapshot();
+                Assert.Contains(Enumerable.Range(70, 21), y => shot.GetPixel(120, y) != background);
             }
         }
 
