@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using ZalmeFen.Controls.ControlCanvas;
 using ZalmeFen.Controls.ControlCanvas.Events;
@@ -72,13 +73,68 @@ namespace CanvasExample
         /// </summary>
         private void Get<T>(T action, Func<T, string> result) where T : IAction
         {
+            var owner = new GetOwner(action);
+            canvas.PushAction(owner);
             canvas.PushAction(action);
             action.ActionCompleted += (s, e) =>
             {
                 canvas.RemoveAction(action);
+                canvas.RemoveAction(owner);
                 Show(e.TerminationOccurred ? "Cancelled" : result(action));
             };
             action.Initialize(canvas);
+        }
+
+        /// <summary>
+        /// The host's action under a getting action, as an inserting action is under its getters: it takes the
+        /// left clicks, so that they do not reach the canvas's selection, and Esc cancels the getter.
+        /// </summary>
+        private class GetOwner : IAction
+        {
+            private readonly IAction getter;
+
+            public GetOwner(IAction getter)
+            {
+                this.getter = getter;
+            }
+
+            public event EventHandler<ActionResultEventArgs> ActionCompleted;
+
+            public void Draw(IShapeDraw graphics) { }
+
+            public void AppendToContextMenu(IList<ContextMenuItemInfo> menus) { }
+
+            public void Initialize(IActionReceiver actReceiver) { }
+
+            public void KeyDown(CanvasKeyEventArgs keyEventArgs)
+            {
+                if (keyEventArgs.KeyCode == Keys.Escape)
+                {
+                    getter.Terminate();
+                    keyEventArgs.Handled = true;
+                }
+            }
+
+            public void KeyUp(CanvasKeyEventArgs keyEventArgs) { }
+
+            public void MouseDown(CanvasMouseEventArgs mouseEventArgs)
+            {
+                mouseEventArgs.Handled |= mouseEventArgs.Button == MouseButtons.Left;
+            }
+
+            public void MouseMove(CanvasMouseEventArgs mouseEventArgs) { }
+
+            public void MouseUp(CanvasMouseEventArgs mouseEventArgs)
+            {
+                mouseEventArgs.Handled |= mouseEventArgs.Button == MouseButtons.Left;
+            }
+
+            public void MouseWheel(CanvasMouseEventArgs mouseEventArgs) { }
+
+            public void Terminate()
+            {
+                getter.Terminate();
+            }
         }
 
         private void Show(string text)
