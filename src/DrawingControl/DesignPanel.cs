@@ -702,12 +702,12 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         }
         public List<IReportItemControl> SelectedDrawingShapeList { get; set; }
 
-        public static readonly DependencyProperty SelectedDrawingShapeTypeProperty =
-            DependencyProperty.Register("SelectedDrawingShapeType", typeof(DrawingReportItem), typeof(DesignPanel), new FrameworkPropertyMetadata(DrawingReportItem.None, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SelectedDrawingShapeTypeChange));
+        public static readonly DependencyProperty SelectedReportItemTypeProperty =
+            DependencyProperty.Register("SelectedReportItemType", typeof(DrawingReportItem), typeof(DesignPanel), new FrameworkPropertyMetadata(DrawingReportItem.None, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SelectedDrawingShapeTypeChange));
         public DrawingReportItem SelectedReportItemType
         {
-            get => (DrawingReportItem)GetValue(SelectedDrawingShapeTypeProperty);
-            set => SetValue(SelectedDrawingShapeTypeProperty, value);
+            get => (DrawingReportItem)GetValue(SelectedReportItemTypeProperty);
+            set => SetValue(SelectedReportItemTypeProperty, value);
         }
 
         private static void SelectedDrawingShapeTypeChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
