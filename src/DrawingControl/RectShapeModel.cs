@@ -1,3 +1,4 @@
+using System;
 using ZalmeFen.Controls.ControlCanvas.Model;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,24 +75,25 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             if (point.X < 0 || point.X > drawingCanvas.ActualWidth ||
                 point.Y < 0 || point.Y > drawingCanvas.ActualHeight)
                 return;
-            ShapePosX = itemStartPoint.X;
-            ShapePosY = itemStartPoint.Y;
-            // Width and Height go negative when dragging left or up.
-            Width = point.X - ShapePosX;
-            Height = point.Y - ShapePosY;
+            // The corner is the smaller of the start and current point, so the sizes stay
+            // non-negative when dragging left or up.
+            ShapePosX = Math.Min(itemStartPoint.X, point.X);
+            ShapePosY = Math.Min(itemStartPoint.Y, point.Y);
+            Width = Math.Abs(point.X - itemStartPoint.X);
+            Height = Math.Abs(point.Y - itemStartPoint.Y);
         }
 
         /// <summary>
         /// reportControl must be a RectRegion. The centre is the midpoint in image pixels and the
-        /// sizes are signed. For example, start (10,20), end (50,60) and ratios 2 give centre
+        /// sizes are non-negative. For example, start (50,60), end (10,20) and ratios 2 give centre
         /// (60,80) and width 80.
         /// </summary>
         public override void SetReportItem(DesignPanel panel, RegionBase reportControl, Point start, Point end)
         {
             var rBase = reportControl as RectRegion;
             rBase.CenterPoint = new Point((start.X + end.X) / 2 * panel.WidthRatio, (start.Y + end.Y) / 2 * panel.HeightRatio);
-            rBase.Width = (end.X - start.X) * panel.WidthRatio;
-            rBase.Height = (end.Y - start.Y) * panel.HeightRatio;
+            rBase.Width = Math.Abs(end.X - start.X) * panel.WidthRatio;
+            rBase.Height = Math.Abs(end.Y - start.Y) * panel.HeightRatio;
         }
         #endregion
     }

@@ -254,8 +254,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 			{
 				if (e.KeyCode == Keys.Left)
 				{
-					// Left and Down use a negative step and Up uses a positive one, so the real
-					// y-axis grows upward.
+					// Left and Up use a negative step and Down uses a positive one: the canvas draws
+					// the real y-axis downward.
 					float dx = -this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
 					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
@@ -278,7 +278,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				}
 				else if (e.KeyCode == Keys.Up)
 				{
-					float dy = this.GetNudgeDistance();
+					float dy = -this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
 					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher3 = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
 					foreach (GsiShape current3 in this.editingShapeList)
@@ -289,7 +289,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				}
 				else if (e.KeyCode == Keys.Down)
 				{
-					float dy2 = -this.GetNudgeDistance();
+					float dy2 = this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
 					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher4 = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
 					foreach (GsiShape current4 in this.editingShapeList)

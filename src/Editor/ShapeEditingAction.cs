@@ -157,9 +157,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     token = IActionReceiver.UndoRedoStack.IssueNewToken(IActionReceiver.CanvasId, "Nudge");
                     prevState = shape.Clone();
                     float dist = GetNudgeDistance();
-                    // Up moves by a positive y and Down by a negative y, so the y axis points up
-                    // in document space.
-                    shape.Move(0, dist);
+                    // Up moves by a negative y and Down by a positive y: the canvas draws y downward.
+                    shape.Move(0, -dist);
                     nudged = true;
                 }
                 else if (keyEventArgs.KeyCode == Keys.Down)
@@ -167,7 +166,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     token = IActionReceiver.UndoRedoStack.IssueNewToken(IActionReceiver.CanvasId, "Nudge");
                     prevState = shape.Clone();
                     float dist = GetNudgeDistance();
-                    shape.Move(0, -dist);
+                    shape.Move(0, dist);
                     nudged = true;
                 }
 

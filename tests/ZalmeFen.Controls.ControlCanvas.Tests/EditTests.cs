@@ -109,6 +109,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 host.Canvas.UndoRedoStack.Undo();
                 Assert.Equal(Pts(50, 100, 150, 100, 50, 200, 150, 200), Ends(host));
                 Assert.False(host.Canvas.UndoRedoStack.CanUndo);
+                // Undo clears the selection and puts copies back. The canvas draws y downward, so Down moves both shapes to a larger y.
+                host.Canvas.SelectShapes(host.Canvas.Document.ToArray());
+                host.Key(Keys.Down);
+                Assert.Equal(Pts(50, 104, 150, 104, 50, 204, 150, 204), Ends(host));
             }
         }
 
@@ -160,6 +164,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 Assert.Equal(Pts(97, 150, 297, 150), Ends(host));
                 host.Canvas.UndoRedoStack.Undo();
                 Assert.Equal(Pts(102, 150, 302, 150), Ends(host));
+                host.Canvas.SelectShapes(host.Canvas.Document.ToArray());
+                host.Key(Keys.Up);
+                Assert.Equal(Pts(102, 145, 302, 145), Ends(host));
             }
         }
 
