@@ -1388,9 +1388,9 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 {
                     var item = SelectedDrawingShapeList.FirstOrDefault();
                     var index = DrawingShapeList.IndexOf(item);
-                    // An index of 0, meaning the first shape is selected, or -1 leaves Tab without
-                    // effect. Cycling wraps from the last shape back to index 0.
-                    if (index > 0)
+                    // Tab moves to the next shape, from the last back to the first; an index of -1
+                    // (the selected shape is not in the list) leaves Tab without effect.
+                    if (index >= 0)
                     {
                         SelectedDrawingShapeList.Clear();
                         DrawingShapeList[index].IsItemSelected = false;

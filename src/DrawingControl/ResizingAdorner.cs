@@ -1255,6 +1255,9 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                            desiredHeight - bottomRightThumb.Height / 2, bottomRightThumb.Width, bottomRightThumb.Height));
                 bottomMiddleThumb.Arrange(new Rect((desiredWidth - bottomMiddleThumb.Width) / 2,
                                desiredHeight - bottomMiddleThumb.Height / 2, bottomMiddleThumb.Width, bottomMiddleThumb.Height));
+                // The rotate grip is centred above the top edge, 4 units clear of the top-middle thumb.
+                rotateThumb.Arrange(new Rect((desiredWidth - rotateThumb.Width) / 2,
+                        -topMidddleThumb.Height / 2 - 4 - rotateThumb.Height, rotateThumb.Width, rotateThumb.Height));
 
                 movingThumb.Arrange(new Rect(-movingThumb.Width / 2, -movingThumb.Height - 4,
                         movingThumb.Width, movingThumb.Height));
