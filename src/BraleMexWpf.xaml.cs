@@ -77,7 +77,7 @@ new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
         /// <summary>
         /// Reacts only when Shapes is an ObservableCollection&lt;PrimShape&gt; and something is
         /// selected. It forwards the PrimShape whose Region.Id equals the first selected shape's
-        /// Id. First throws if no entry matches.
+        /// Id. Nothing is forwarded if no entry matches.
         /// </summary>
         private void CameraVision_ShapesSelected(object sender, ShapeEventArgs e)
         {
@@ -85,8 +85,9 @@ new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
             {
                 var parent = Shapes as ObservableCollection<PrimShape>;
                 var shape = e.Shapes[0];
-                var item = parent.First(w => w.Region.Id == shape.Id);
-                OnSelectedShape?.Invoke(item);
+                var item = parent.FirstOrDefault(w => w.Region.Id == shape.Id);
+                if (item != null)
+                    OnSelectedShape?.Invoke(item);
             }
         }
 
@@ -175,7 +176,8 @@ new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
                 }
                 menu.Enabled = item.Enabled;
                 menu.Visible = item.Visible;
-                menu.Click += ContextMenuItem_Click;
+                if (item.SubMenuItems == null || item.SubMenuItems.Count == 0)
+                    menu.Click += ContextMenuItem_Click;
 
                 if (item.SubMenuItems != null)
                 {
