@@ -549,7 +549,8 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 var img = (Bitmap)System.Drawing.Image.FromFile(fileName);
                 // The locked region is copied out whole, including row padding, so the byte array
                 // keeps the GDI+ stride rather than width times bytes per pixel.
-                var bitmapData = img.LockBits(new System.Drawing.Rectangle(0, 0, img.Width, img.Height), ImageLockMode.ReadWrite, img.PixelFormat);
+                var lockFormat = img.PixelFormat == PixelFormat.Format8bppIndexed || img.PixelFormat == PixelFormat.Format24bppRgb ? img.PixelFormat : PixelFormat.Format32bppArgb;
+                var bitmapData = img.LockBits(new System.Drawing.Rectangle(0, 0, img.Width, img.Height), ImageLockMode.ReadWrite, lockFormat);
                 var stride = bitmapData.Stride;
                 var bytes = stride * bitmapData.Height;
                 var imgData = new byte[bytes];
@@ -610,10 +611,10 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             if (draw.imageControl != null)
             {
                 draw.imageControl.Source = newsource;
-                // Width and Height are in DIPs. They equal pixel counts only for 96 DPI images,
-                // such as the WriteableBitmap built above.
-                draw.ImageWidth = (int)Math.Floor(newsource.Width);
-                draw.ImageHeight = (int)Math.Floor(newsource.Height);
+                // Bitmap sources report their size in pixels; other sources fall back to their
+                // size in DIPs.
+                draw.ImageWidth = newsource is BitmapSource bsW ? bsW.PixelWidth : (int)Math.Floor(newsource.Width);
+                draw.ImageHeight = newsource is BitmapSource bsH ? bsH.PixelHeight : (int)Math.Floor(newsource.Height);
                 // The ratios are image pixels per displayed unit. Before layout ActualWidth is 0,
                 // and the ratio then becomes infinity.
                 draw.WidthRatio = draw.ImageWidth / draw.imageControl.ActualWidth;
@@ -685,6 +686,8 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                         {
                             bodyCanvas.Children.Remove(t as UIElement);
                         }
+                        DrawingShapeList.Clear();
+                        ClearSelection();
                         return;
                     }
                 default:
@@ -967,8 +970,9 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 var width = currentImage.PixelWidth;
                 var height = currentImage.PixelHeight;
                 // The back buffer pointer is captured on the UI thread, and the save reads the
-                // live buffer with no copy. A new image replacing currentImage during the save
-                // would change what is read.
+                // live buffer with no copy. The bitmap is held for the whole save so its buffer
+                // stays valid.
+                var image = currentImage;
                 var buffer = currentImage.BackBuffer;
                 await System.Threading.Tasks.Task.Run(() =>
                 {
@@ -984,6 +988,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                     }
                     finally
                     {
+                        GC.KeepAlive(image);
                         isInExport = false;
                     }
                 });
@@ -1322,7 +1327,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             // every other tool it only shows the context menu.
             if (SelectedReportItemType != DrawingReportItem.Polygon)
             {
-                ContextMenu.Visibility = Visibility.Visible;
+                ContextMenu.Visibility = IsShowContext ? Visibility.Visible : Visibility.Collapsed;
             }
             else
             {
@@ -1823,7 +1828,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 var tName = "a" + x;
                 // The search stops at the first suffix not in use. Example: with names a0 and a2
                 // taken, it returns a1 with id 1.
-                if (!list.Exists(w => w != null && w.Region.Name == tName))
+                if (!list.Exists(w => w != null && w.Region.Name == tName) && !DrawingShapeList.Exists(c => c != null && c.ID == x))
                 {
                     name = tName;
                     id = x;
@@ -2388,6 +2393,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             //得到鼠标当前的坐标
             var point = e.GetPosition(imageControl);
             var old = scale.ScaleX;
+            var center = bodyGrid.TranslatePoint(new Point(bodyGrid.ActualWidth / 2, bodyGrid.ActualHeight / 2), imageControl);
             //设置缩放的比例
             if (e.Delta > 0)
             {
@@ -2407,7 +2413,6 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             scale.ScaleY = scaleRate;
             if (IsCenterScaling)
             {
-                var center = new Point(bodyGrid.ActualWidth / 2, bodyGrid.ActualHeight / 2);
                 // The translation is adjusted by the anchor point times the change in scale, so
                 // that point stays fixed on screen. Example: with the anchor at X 200 and scale
                 // going from 1 to 1.15, the view shifts 30 left.
@@ -2482,13 +2487,12 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
 
         private void BodyCanvas_DragOver(object sender, DragEventArgs e)
         {
-            // Drag events replace the bodyCanvas field, and DragLeave sets it to null. Any code
-            // that runs afterwards sees a null canvas until the next DragOver.
+            // Drag events set the bodyCanvas field to the canvas that raised them.
             bodyCanvas = sender as Canvas;
         }
         private void BodyCanvas_DragLeave(object sender, DragEventArgs e)
         {
-            bodyCanvas = null;
+            bodyCanvas = sender as Canvas;
         }
 
         /// <summary>
