@@ -207,7 +207,11 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         /// <summary>
         /// 控件的旋转角度
         /// </summary>
-        public double Angle { get; set; }
+        public double Angle
+        {
+            get => rotateTransform.Angle;
+            set => rotateTransform.Angle = value;
+        }
 
         public double BorderThickness
         {
