@@ -97,9 +97,9 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 if (Shape != null)
                 {
                     PolygonRegion region = Shape.Region as PolygonRegion;
-                    // The region's Y1 is given the screen top, while GetPolygonPoints adds
+                    // The region's Y1 is given the pixel top, as GetPolygonPoints adds
                     // Region.Y1 to image-pixel values.
-                    region.Y1 = value;
+                    region.Y1 = this.PixTop;
                 }
                 OnPropertyChanged("ItemTop");
             }
@@ -121,7 +121,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 if (Shape != null)
                 {
                     PolygonRegion region = Shape.Region as PolygonRegion;
-                    region.X1 = value;
+                    region.X1 = this.PixLeft;
                 }
                 OnPropertyChanged("ItemLeft");
             }
@@ -192,7 +192,11 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         /// <summary>
         /// 控件的旋转角度
         /// </summary>
-        public double Angle { get; set; }
+        public double Angle
+        {
+            get => rotateTransform.Angle;
+            set => rotateTransform.Angle = value;
+        }
 
         /// <summary>
         /// 控件的缩放比例
@@ -267,6 +271,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             this.InnerLine = new Polygon();
             this.InnerLine.Stroke = panel.FillColor;
             InnerLine.StrokeThickness = ComputeHelper.GetStokeThickness(panel);
+            prevStroke = InnerLine.StrokeThickness;
             this.InnerLine.Fill = panel.FillColor;
             this.Children.Add(InnerLine);
             this.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -302,6 +307,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
 
             this.InnerLine.Stroke = panel.FillColor;
             InnerLine.StrokeThickness = ComputeHelper.GetStokeThickness(panel);
+            prevStroke = InnerLine.StrokeThickness;
             this.Children.Add(InnerLine);
             this.HorizontalAlignment = HorizontalAlignment.Stretch;
             this.VerticalAlignment = VerticalAlignment.Stretch;
