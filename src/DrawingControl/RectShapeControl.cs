@@ -46,7 +46,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         {
             // Every value is divided by its panel ratio to reach canvas units. For example, X 100,
             // X1 300 and WidthRatio 2 give left 50 and width 100.
-            drawingContext.DrawRectangle(null, new Pen(FillColor, GetScaledLineWidth(3, this.WidthRatio)), new Rect((X) / (this.WidthRatio), (Y) / (this.HeightRatio), Math.Abs((X1 - X)) / (this.WidthRatio), Math.Abs((Y1 - Y)) / (this.HeightRatio)));
+            drawingContext.DrawRectangle(null, new Pen(FillColor, GetScaledLineWidth(3, this.WidthRatio)), new Rect(Math.Min(X, X1) / (this.WidthRatio), Math.Min(Y, Y1) / (this.HeightRatio), Math.Abs((X1 - X)) / (this.WidthRatio), Math.Abs((Y1 - Y)) / (this.HeightRatio)));
         }
     }
 }
