@@ -163,6 +163,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
                 if (Shape != null) {
                     var shape = Shape.Region as RectRegion;
                     shape.Angle = value;
+                    rotateTransform.Angle = value;
                     Console.WriteLine("abc:"+value.ToString());
                 }
             }
@@ -212,7 +213,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             bindingOther.Path = new PropertyPath("ActualHeight");
             border.SetBinding(Border.HeightProperty, bindingOther);
             border.BorderBrush = panel.FillColor;
-            selectionbox.SetBinding(Border.WidthProperty, bindingOther);
+            selectionbox.SetBinding(Border.WidthProperty, new Binding("ActualWidth") { Source = this });
             selectionbox.SetBinding(Border.HeightProperty, bindingOther);
             selectionbox.Stroke = panel.FillColor;
             selectionbox.StrokeThickness = panel.ShapeThickness;
