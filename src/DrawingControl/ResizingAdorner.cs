@@ -206,10 +206,12 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
              
                 movingThumb.DragStarted += Thumb_DragStarted;
                 movingThumb.DragDelta += movingThumb_Drag;
+                movingThumb.DragCompleted += ReportItemResizingCompleted;
 
              
             }else if (reportControl.ItemType == DrawingReportItem.Polygon)
             {
+                movingThumb.DragCompleted += ReportItemResizingCompleted;
                 
         
                 movingThumb.DragStarted += Thumb_DragStarted;
@@ -264,12 +266,14 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             
                 movingThumb.DragStarted += Thumb_DragStarted;
                 movingThumb.DragDelta += movingThumb_Drag;
-                // Only circles get a completion handler on the move grip, which refreshes the edge
-                // points and raises CircleMoveFinish.
+                // Circles also refresh the edge points and raise CircleMoveFinish when the move
+                // grip is released.
                 movingThumb.DragCompleted += Thumb_DragCompleted;
+                movingThumb.DragCompleted += ReportItemResizingCompleted;
             }
             else if (reportControl.ItemType == DrawingReportItem.Point)
             {
+                movingThumb.DragCompleted += ReportItemResizingCompleted;
                 movingThumb.DragStarted += Thumb_DragStarted;
                 movingThumb.DragDelta += movingThumb_Drag;
             }
@@ -334,6 +338,7 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             
                 movingThumb.DragStarted += Thumb_DragStarted;
                 movingThumb.DragDelta += HandlemovingThumb;
+                movingThumb.DragCompleted += ReportItemResizingCompleted;
             }
         }
         // UpdateCirclrPixel
@@ -821,8 +826,8 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
 
             if (reportControl.ItemType == DrawingReportItem.Circle)
             {
-                UpdateCirclrPixel(itemTop,
-                      itemLeft, itemWidth, itemheight);
+                UpdateCirclrPixel(reportControl.ItemTop,
+                      reportControl.ItemLeft, reportControl.ItemWidth, reportControl.ItemHeight);
             }
             // Marking the event handled stops the drag delta from bubbling to ancestor handlers.
             e.Handled = true;
