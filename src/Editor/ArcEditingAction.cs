@@ -1285,7 +1285,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 throw new ArgumentNullException("mouseEventArgs");
             }
             GsiPoint gsiPoint = null;
-            if (IsShapeEditable(editingArc) && mouseEventArgs.Button == MouseButtons.Left)
+            if (status != ArcEditingStatus.Finished && IsShapeEditable(editingArc) && mouseEventArgs.Button == MouseButtons.Left)
             {
                 if (status == ArcEditingStatus.None)
                 {
