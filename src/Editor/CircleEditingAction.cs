@@ -861,7 +861,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				throw new ArgumentNullException("mouseEventArgs");
 			}
 
-			if (IsShapeEditable(editingCircle) && mouseEventArgs.Button == MouseButtons.Left)
+			if (editingStatus != CircleEditingStatus.Finished && IsShapeEditable(editingCircle) && mouseEventArgs.Button == MouseButtons.Left)
 			{
 				if (editingStatus == CircleEditingStatus.None)
 				{
