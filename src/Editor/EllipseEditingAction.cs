@@ -91,7 +91,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 this.IActionReceiver.UndoRedoStack.ReturnToken(token);
 
                 // JustFinished makes Draw show the normal hotspots. It also lets the next
-                // MouseDown (non-editable shape or non-left button) be consumed and reset to None.
+                // MouseDown be consumed and reset to None.
                 this.editingState = EllipseEditingState.JustFinished;
                 this.IActionReceiver.InvalidateView(InvalidateViewLevels.ShapeLayers);
             }
@@ -128,6 +128,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         private void pointGetting_ActionCompleted(object sender, ActionResultEventArgs args)
         {            
             this.IActionReceiver.RemoveAction(this.pointGetting);
+            this.editingState = EllipseEditingState.JustFinished;
             // The clone is taken before the termination check. When termination occurred it is
             // simply discarded, and the shape is not changed.
             GsiShape clonedShape = editingEllipse.Clone();
@@ -905,6 +906,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     {
                         this.lengthGetting.Terminate();
                     }
+                    else if (this.editingState == EllipseEditingState.Center)
+                    {
+                        this.pointGetting.Terminate();
+                    }
                     this.editingState = EllipseEditingState.None;
                     keyEventArgs.Handled = true;
                     IActionReceiver.CanvasCursor = CanvasCursors.GetCursor(CanvasCursorType.Selecting);
@@ -931,7 +936,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             // A new edit starts only from None, which stops nested length or point actions from
             // being pushed. Rotation hotspots are checked first, then the axis handles, then the
             // centre, then the body.
-            if (this.IsShapeEditable(this.editingEllipse) && mouseEventArgs.Button == MouseButtons.Left)
+            if (this.editingState != EllipseEditingState.JustFinished &&
+                this.IsShapeEditable(this.editingEllipse) && mouseEventArgs.Button == MouseButtons.Left)
             {
                 if (this.editingState == EllipseEditingState.None)
                 {
@@ -1104,6 +1110,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 this.editingState == EllipseEditingState.FourthQuadrant)
             {
                 lengthGetting.Terminate();
+            }
+            else if (this.editingState == EllipseEditingState.Center)
+            {
+                pointGetting.Terminate();
             }
             editingState = EllipseEditingState.None;
             IActionReceiver.CanvasCursor = CanvasCursors.GetCursor(CanvasCursorType.Selecting);

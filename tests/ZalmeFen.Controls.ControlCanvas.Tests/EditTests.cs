@@ -262,6 +262,16 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 host.Click(new Point(320, 200));
                 Assert.Equal(Pts(100, 150, 300, 150), Ends(host));
                 Assert.False(host.Canvas.UndoRedoStack.CanUndo);
+
+                // An ellipse's centre drag is cancelled the same way: the later click moves nothing.
+                var ellipse = new GsiEllipticalArc { CenterPoint = Real(host, 200, 300), MajorLength = 60, RatioMinorMajor = 0.5f, SweepAngle = (float)(2 * Math.PI) };
+                host.Canvas.AddNewShapes(ellipse);
+                host.Canvas.SelectShapes(new[] { ellipse });
+                host.Click(new Point(200, 300));
+                host.Key(Keys.Escape);
+                host.Click(new Point(240, 330));
+                Assert.Equal(new Point(200, 300), host.ToPixel(ellipse.CenterPoint.X, ellipse.CenterPoint.Y));
+                Assert.False(host.Canvas.UndoRedoStack.CanUndo);
             }
         }
 
