@@ -1990,7 +1990,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 return;
             }
 
-            if (IsShapeEditable(editingEllipticalArc) && mouseEventArgs.Button == MouseButtons.Left)
+            if (editingState != EllipticalArcEditingState.JustFinished &&
+                IsShapeEditable(editingEllipticalArc) && mouseEventArgs.Button == MouseButtons.Left)
             {
                 if (editingState == EllipticalArcEditingState.None)
                 {
