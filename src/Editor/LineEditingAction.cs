@@ -793,7 +793,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 && (mouseEventArgs.Button == MouseButtons.Left))
             {
                 // A new edit starts only from None. A press in any other state leaves the status
-                // as it is.
+                // as it is, except JustFinished, which is cleared after the press is consumed.
                 if (editingStatus == LineEditingStatus.None)
                 {
                     // Rotation handles are checked first, then the start, end and middle hotspots,
@@ -840,6 +840,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 // The press is consumed only when an edit started or an edit state was already
                 // active.
                 mouseEventArgs.Handled = (editingStatus != LineEditingStatus.None);
+
+                if (editingStatus == LineEditingStatus.JustFinished)
+                {
+                    editingStatus = LineEditingStatus.None;
+                }
             }
             else if (editingStatus == LineEditingStatus.JustFinished)
             {
