@@ -185,6 +185,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				{
 					((ShapeEditingAction)this.actionList[i]).MoveSelectedHotspots(offsetX, offsetY, list);
 				}
+				this.editingStatus = MultipleEditingAction.MultipleEditingStatus.JustFinished;
 				this.MultipleEditingActionCompleted();
 				this.PerformActionCompleted();
 				this.iActReceiver.ShapePropertyChanged(this.editingShapeList);
