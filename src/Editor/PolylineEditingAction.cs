@@ -110,8 +110,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             if (inVertex)
             {
                 status = PolylineEditingStatus.MoveHotSpot;
-                movingStartPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
-                movingCurrentPoint = new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y);
+                movingStartPoint = new GsiPoint(editingPolyline.Vertices[i].X, editingPolyline.Vertices[i].Y);
+                movingCurrentPoint = new GsiPoint(editingPolyline.Vertices[i].X, editingPolyline.Vertices[i].Y);
                 // The cursor snaps onto the vertex, so the acquired point starts from the vertex
                 // itself rather than from the exact press position.
                 IActionReceiver.SetCursorPosition(editingPolyline.Vertices[i].X, editingPolyline.Vertices[i].Y);
@@ -270,10 +270,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 ActionToken actionToken = IActionReceiver.UndoRedoStack.IssueNewToken(IActionReceiver.CanvasId, "Polyline Property Change");
                 for (int i = 0; i < hotSpots.Count; i++)
                 {
-                    // Every selected vertex moves by the same offset, measured from the press
-                    // point to the acquired point, not from each vertex, so the selection keeps
-                    // its shape. Example: press at (10,10), acquired (13,8) moves each selected
-                    // vertex by (3,-2).
+                    // Every selected vertex moves by the same offset, measured from the pressed
+                    // vertex to the acquired point, not from each vertex, so the selection keeps
+                    // its shape. Example: pressed vertex at (10,10), acquired (13,8) moves each
+                    // selected vertex by (3,-2).
                     editingPolyline.Vertices[hotSpots[i]].Move(pointGetting.AcquiredPoint.X - movingStartPoint.X,
                                                                pointGetting.AcquiredPoint.Y - movingStartPoint.Y);
                 }
@@ -670,7 +670,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 for (int i = 0; i < hotSpots.Count; i++)
                 {
                     // The drag preview offsets only the selected vertices, by the distance from
-                    // the press point to the current mouse point.
+                    // the pressed vertex to the current mouse point.
                     vertices[hotSpots[i]].X += movingCurrentPoint.X - movingStartPoint.X;
                     vertices[hotSpots[i]].Y += movingCurrentPoint.Y - movingStartPoint.Y;
                 }
@@ -826,8 +826,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     }
                 }
                 // This overrides the assignments above: the press counts as handled whenever any
-                // edit status is active, including Finished after a double-click.
+                // edit status is active, including Finished after a double-click. A Finished left
+                // by a completed edit is cleared once a single press is consumed.
                 mouseEventArgs.Handled = (status != PolylineEditingStatus.None);
+                if (status == PolylineEditingStatus.Finished && mouseEventArgs.Clicks != 2)
+                {
+                    status = PolylineEditingStatus.None;
+                }
             }
             else if (status == PolylineEditingStatus.Finished)
             {

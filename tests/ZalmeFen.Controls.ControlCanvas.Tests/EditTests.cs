@@ -276,6 +276,23 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         }
 
         [Fact]
+        public void PressNearASelectedVertexMovesTheSelectionFromThatVertex()
+        {
+            using (var host = new CanvasHost())
+            {
+                host.Canvas.Environment.ShowOnscreenValueBoxes = false;
+                var polyline = new GsiPolyline { Vertices = { Real(host, 100, 100), Real(host, 200, 100), Real(host, 200, 200) } };
+                host.Canvas.AddNewShapes(polyline);
+                host.Canvas.SelectShapes(new[] { polyline });
+                InsertSelectTests.ClickWith(host, Keys.Shift, new Point(200, 100));
+                // The press lands 3 px off the selected vertex and the cursor snaps onto it, so a click there moves nothing.
+                host.Click(new Point(203, 102));
+                host.Click(new Point(200, 100));
+                Assert.Equal(Pts(100, 100, 200, 100, 200, 200), polyline.Vertices.Select(v => host.ToPixel(v.X, v.Y)));
+            }
+        }
+
+        [Fact]
         public void DeleteKeyDoesNothingWhenDeletionIsNotAllowed()
         {
             using (var host = new CanvasHost())

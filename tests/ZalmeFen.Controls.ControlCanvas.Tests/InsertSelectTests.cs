@@ -35,7 +35,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             table[17] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
         }
 
-        private static void ClickWith(CanvasHost host, Keys keys, Point p)
+        internal static void ClickWith(CanvasHost host, Keys keys, Point p)
         {
             HoldKeys(keys);
             try
