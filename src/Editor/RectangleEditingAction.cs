@@ -1393,8 +1393,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     }
                 }
                 // This overwrites the Handled values set above. The event counts as handled
-                // whenever any state other than None is active.
+                // whenever any state other than None is active. A JustFinished left by a completed
+                // edit is cleared once the press is consumed.
                 mouseEventArgs.Handled = (editingStatus != RectangleEditingStatus.None);
+                if (editingStatus == RectangleEditingStatus.JustFinished)
+                {
+                    editingStatus = RectangleEditingStatus.None;
+                }
             }
             else
             {
