@@ -435,10 +435,11 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
                 }
                 else
                 {
-                    // Only the length box is removed here. The angle box is left with the receiver
-                    // on this path.
+                    // Both boxes are removed here.
                     this.iActReceiver.RemoveController(this.lengthTxtbox);
                     this.lengthTxtbox.Dispose();
+                    this.iActReceiver.RemoveController(this.angleTxtbox);
+                    this.angleTxtbox.Dispose();
 
                     if (this.ActionCompleted != null)
                     {
