@@ -583,11 +583,11 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
 					validPointEntered = validationArgs.PointIsValid;
 				}
 
-				// An invalid click still ends the action, leaving AcquiredPoint at its last
-				// accepted value.
-				if(validPointEntered)
-					// Get the point
-					AcquiredPoint = new GsiPoint(pointX, pointY);
+				// An invalid click is ignored, so the action keeps waiting for a valid point.
+				if(!validPointEntered)
+					return;
+				// Get the point
+				AcquiredPoint = new GsiPoint(pointX, pointY);
 
 				// remove onscreen boxes
 				iActReceiver.RemoveController(xTextbox);

@@ -453,7 +453,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         }
 
         [Fact]
-        public void RejectedClickKeepsTheLastValidPoint()
+        public void RejectedClickKeepsWaitingForAValidPoint()
         {
             using (var host = new CanvasHost())
             {
@@ -463,8 +463,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 Func<int> completed = Run(host, action, a => a.Initialize(host.Canvas, leftHalf));
                 host.Move(new Point(100, 120));
                 host.Click(new Point(300, 100));
+                Assert.Equal(0, completed());
+                host.Click(new Point(150, 90));
                 Assert.Equal(1, completed());
-                Assert.Equal(new[] { 100f, 120f }, new[] { action.AcquiredPoint.X, action.AcquiredPoint.Y });
+                Assert.Equal(new[] { 150f, 90f }, new[] { action.AcquiredPoint.X, action.AcquiredPoint.Y });
             }
         }
 
