@@ -353,7 +353,12 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             List<GsiShape> estimatedShapeList = new List<GsiShape>();
             for (int i = 0; i < doc.LayerList.Count; ++i)
             {
-                IList<GsiShape> shapeList = doc.LayerList[i].ShapeList;
+                GsiLayer layer = doc.LayerList[i];
+                if ((layer.LayerFlag & LayerState.ShowOnlyLayerAlpha) != 0 ||
+                    (layer.LayerFlag & LayerState.Hidden) != 0)
+                    continue;
+
+                IList<GsiShape> shapeList = layer.ShapeList;
                 for (int j = 0; j < shapeList.Count; ++j)
                 {
                     GsiShape shape = shapeList[j];

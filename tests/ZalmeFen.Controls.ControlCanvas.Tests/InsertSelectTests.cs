@@ -218,6 +218,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 Assert.Same(a, reported.Single());
                 host.Click(new Point(200, 200));
                 Assert.Empty(host.Canvas.SelectedShapes);
+
+                // With inside clicks allowed, a closed shape on a hidden layer is still skipped.
+                host.Canvas.Environment.SelectionMethod |= CanvasSelectionMethods.ClickInsideTheShape;
+                var layer = new GsiLayer { LayerFlag = GsiLayerFlag.Hidden };
+                host.Canvas.Document.LayerList.Add(layer);
+                layer.AddShapes(new GsiShape[] { new GsiPolyline { Closed = true, Vertices = { Real(host, new Point(100, 250)), Real(host, new Point(300, 250)), Real(host, new Point(300, 350)) } } });
+                host.Click(new Point(250, 300));
+                Assert.Empty(host.Canvas.SelectedShapes);
             }
         }
 
