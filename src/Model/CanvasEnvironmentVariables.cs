@@ -732,6 +732,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
             retValue.ZoomInOrOutStep = ZoomInOrOutStep;
             retValue.LogoView = LogoView;
             retValue.LogoCbnLengthLargeLimit = LogoCbnLengthLargeLimit;
+            retValue.CanvasTooltipInfo.Copy(CanvasTooltipInfo);
+            retValue.OnscreenValueBoxesMaxValue = OnscreenValueBoxesMaxValue;
+            retValue.CanvasZoomDirection = CanvasZoomDirection;
 
             return retValue;
         }
@@ -787,6 +790,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
             LogoView = source.LogoView;
             LogoCbnLengthLargeLimit = source.LogoCbnLengthLargeLimit;
             OnscreenValueBoxesMaxValue = source.OnscreenValueBoxesMaxValue;
+            CanvasZoomDirection = source.CanvasZoomDirection;
         }
 
 
