@@ -170,6 +170,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
                 tempbmp.Dispose();
 
                 // Crate real bitmap to draw
+                if (tooltipBitmap != null)
+                {
+                    tooltipBitmap.Dispose();
+                }
+
                 tooltipBitmap = new Bitmap((int)Math.Ceiling(textSize.Width), (int)Math.Ceiling(textSize.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 tempgraph = Graphics.FromImage(tooltipBitmap);
                 tempgraph.Clear(Color.Transparent);
