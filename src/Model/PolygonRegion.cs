@@ -81,10 +81,11 @@ namespace ZalmeFen.Controls.ControlCanvas.Model
         { set
             {
 
-                _p0.X = value.X - Width / 2;
-                _p1.X = value.X + Width / 2;
-                _p0.Y = value.Y - Height / 2;
-                _p1.Y = value.Y + Height / 2;
+                double width = Width, height = Height;
+                _p0.X = value.X - width / 2;
+                _p1.X = value.X + width / 2;
+                _p0.Y = value.Y - height / 2;
+                _p1.Y = value.Y + height / 2;
 
             }
             // Midpoint of the corners. For example, (0,0) and (10,4) give (5,2).
