@@ -1537,10 +1537,12 @@ namespace ZalmeFen.Controls.ControlCanvas
             // set.
             if (!Focused && showWatermarkText)
             {
-                Font newVersionOfFont = new Font(Font.FontFamily, Font.Size, Font.Style, Font.Unit);
-                SolidBrush watermarkTextColor = new SolidBrush(Color.FromArgb(127, Color.Gray));
-                string textToShow = waterMarkTextEnabled ? WatermarkText : Text;
-                e.Graphics.DrawString(textToShow, newVersionOfFont, watermarkTextColor, new PointF(0, 0));
+                using (Font newVersionOfFont = new Font(Font.FontFamily, Font.Size, Font.Style, Font.Unit))
+                using (SolidBrush watermarkTextColor = new SolidBrush(Color.FromArgb(127, Color.Gray)))
+                {
+                    string textToShow = waterMarkTextEnabled ? WatermarkText : Text;
+                    e.Graphics.DrawString(textToShow, newVersionOfFont, watermarkTextColor, new PointF(0, 0));
+                }
                 base.OnPaint(e);
             }
         }
