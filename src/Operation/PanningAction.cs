@@ -149,6 +149,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Operation
                 // Caching is turned back on only after the final viewport update and redraw.
                 iActReceiver.UseLayerBitmap = true;
 
+                status = PanningStatus.None;
+
                 iActReceiver.CanvasCursor = oldCursor;
 
                 if (ActionCompleted != null)
