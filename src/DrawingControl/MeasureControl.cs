@@ -312,7 +312,11 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
         public Brush BrushBorder { get => this.InnerLine.Stroke; set => this.InnerLine.Stroke = value; }
         public PrimShape Shape { get; set; }
         public int ID { get; set; }
-        public double Angle { get; set; }
+        public double Angle
+        {
+            get => rotateTransform.Angle;
+            set => rotateTransform.Angle = value;
+        }
 
         public double BorderThickness
         {
