@@ -10,11 +10,11 @@ namespace ZalmeFen.Controls.ControlCanvas
 			Bitmap bitmap = new Bitmap(32, 32);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			Pen pen = new Pen(Color.Black);
-			int num = 15;
-			int num2 = 15;
-			int num3 = 10;
-			graphics.DrawLine(pen, num, num2 + num3, num, num2 - num3);
-			graphics.DrawLine(pen, num - num3, num2, num + num3, num2);
+			int centerX = 15;
+			int centerY = 15;
+			int armLength = 10;
+			graphics.DrawLine(pen, centerX, centerY + armLength, centerX, centerY - armLength);
+			graphics.DrawLine(pen, centerX - armLength, centerY, centerX + armLength, centerY);
 			graphics.DrawRectangle(pen, 12, 12, 6, 6);
 			CanvasCursors.selectingCursor = new Cursor(bitmap.GetHicon());
 			bitmap.Dispose();
@@ -41,21 +41,21 @@ namespace ZalmeFen.Controls.ControlCanvas
 			Pen pen = new Pen(Color.Black);
 			// All drawn pointers share a 32x32 canvas centred on (15,15) with arms of 10 px, so
 			// each shaft runs from 5 to 25 on its axis.
-			int num = 15;
-			int num2 = 15;
-			int num3 = 10;
-			int num4 = 4;
-			graphics.DrawLine(pen, num, num2 - num3, num, num2 + num3);
-			graphics.DrawLine(pen, num - num3, num2, num + num3, num2);
+			int centerX = 15;
+			int centerY = 15;
+			int armLength = 10;
+			int arrowheadRows = 4;
+			graphics.DrawLine(pen, centerX, centerY - armLength, centerX, centerY + armLength);
+			graphics.DrawLine(pen, centerX - armLength, centerY, centerX + armLength, centerY);
 			// Each arrowhead widens by one pixel per row inward from a tip. For the top tip at
 			// y=5, row i=1 spans x 14..16 at y=6, and i=4 spans x 11..19 at y=9, which gives a 9
 			// px base.
-			for (int i = 1; i <= num4; i++)
+			for (int i = 1; i <= arrowheadRows; i++)
 			{
-				graphics.DrawLine(pen, num - i, num2 - num3 + i, num + i, num2 - num3 + i);
-				graphics.DrawLine(pen, num - i, num2 + num3 - i, num + i, num2 + num3 - i);
-				graphics.DrawLine(pen, num - num3 + i, num2 - i, num - num3 + i, num2 + i);
-				graphics.DrawLine(pen, num + num3 - i, num2 - i, num + num3 - i, num2 + i);
+				graphics.DrawLine(pen, centerX - i, centerY - armLength + i, centerX + i, centerY - armLength + i);
+				graphics.DrawLine(pen, centerX - i, centerY + armLength - i, centerX + i, centerY + armLength - i);
+				graphics.DrawLine(pen, centerX - armLength + i, centerY - i, centerX - armLength + i, centerY + i);
+				graphics.DrawLine(pen, centerX + armLength - i, centerY - i, centerX + armLength - i, centerY + i);
 			}
 			CanvasCursors.movingCursor = new Cursor(bitmap.GetHicon());
 			bitmap.Dispose();
@@ -67,16 +67,16 @@ namespace ZalmeFen.Controls.ControlCanvas
 			Bitmap bitmap = new Bitmap(32, 32);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			Pen pen = new Pen(Color.Black);
-			int num = 15;
-			int num2 = 15;
-			int num3 = 10;
-			int num4 = 4;
-			graphics.DrawLine(pen, num, num2 - num3, num, num2 + num3);
+			int centerX = 15;
+			int centerY = 15;
+			int armLength = 10;
+			int arrowheadRows = 4;
+			graphics.DrawLine(pen, centerX, centerY - armLength, centerX, centerY + armLength);
 			// Only the vertical tips are drawn here, so the pointer reads as up-and-down resizing.
-			for (int i = 1; i <= num4; i++)
+			for (int i = 1; i <= arrowheadRows; i++)
 			{
-				graphics.DrawLine(pen, num - i, num2 - num3 + i, num + i, num2 - num3 + i);
-				graphics.DrawLine(pen, num - i, num2 + num3 - i, num + i, num2 + num3 - i);
+				graphics.DrawLine(pen, centerX - i, centerY - armLength + i, centerX + i, centerY - armLength + i);
+				graphics.DrawLine(pen, centerX - i, centerY + armLength - i, centerX + i, centerY + armLength - i);
 			}
 			CanvasCursors.sizeNSCursor = new Cursor(bitmap.GetHicon());
 			bitmap.Dispose();
@@ -88,16 +88,16 @@ namespace ZalmeFen.Controls.ControlCanvas
 			Bitmap bitmap = new Bitmap(32, 32);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			Pen pen = new Pen(Color.Black);
-			int num = 15;
-			int num2 = 15;
-			int num3 = 10;
-			int num4 = 4;
-			graphics.DrawLine(pen, num - num3, num2, num + num3, num2);
+			int centerX = 15;
+			int centerY = 15;
+			int armLength = 10;
+			int arrowheadRows = 4;
+			graphics.DrawLine(pen, centerX - armLength, centerY, centerX + armLength, centerY);
 			// Same heads as the moving pointer, but only on the left and right tips.
-			for (int i = 1; i <= num4; i++)
+			for (int i = 1; i <= arrowheadRows; i++)
 			{
-				graphics.DrawLine(pen, num - num3 + i, num2 - i, num - num3 + i, num2 + i);
-				graphics.DrawLine(pen, num + num3 - i, num2 - i, num + num3 - i, num2 + i);
+				graphics.DrawLine(pen, centerX - armLength + i, centerY - i, centerX - armLength + i, centerY + i);
+				graphics.DrawLine(pen, centerX + armLength - i, centerY - i, centerX + armLength - i, centerY + i);
 			}
 			CanvasCursors.sizeEWCursor = new Cursor(bitmap.GetHicon());
 			bitmap.Dispose();
