@@ -105,9 +105,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     arcEditingStatus.Copy((float)(editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(angle)), (float)(editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(angle)));
                     break;
                 case ArcEditingStatus.Radius:
-                    var num = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) + editingArc.MajorLength;
+                    var radiusArrowDistance = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) + editingArc.MajorLength;
                     angle = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
-                    arcEditingStatus.Copy((float)(editingArc.CenterPoint.X + num * Math.Cos(angle)), (float)(editingArc.CenterPoint.Y + num * Math.Sin(angle)));
+                    arcEditingStatus.Copy((float)(editingArc.CenterPoint.X + radiusArrowDistance * Math.Cos(angle)), (float)(editingArc.CenterPoint.Y + radiusArrowDistance * Math.Sin(angle)));
                     break;
             }
             return arcEditingStatus;
@@ -279,48 +279,48 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
         private void DrawHotSpots(IShapeDraw graphics)
         {
-            var num1 = 0.0f;
+            var angle = 0.0f;
             var editableHotspotColor = IActionReceiver.Environment.EditableHotspotColor;
             var selectedHotspotColor = IActionReceiver.Environment.EditingSelectedHotspotColor;
             var nonEditableHotspotColor = IActionReceiver.Environment.NonEditableHotspotColor;
-            var num2 = canProceedComplexEditing ? editableHotspotColor : nonEditableHotspotColor;
-            var num3 = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize);
-            var num4 = AngleHotspotOffsetAngle();
+            var complexHotspotColor = canProceedComplexEditing ? editableHotspotColor : nonEditableHotspotColor;
+            var hotspotSize = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize);
+            var offsetAngle = AngleHotspotOffsetAngle();
             var centerX1 = editingArc.CenterPoint.X;
             var centerY1 = editingArc.CenterPoint.Y;
             var penColor = status == ArcEditingStatus.Center ? selectedHotspotColor : editableHotspotColor;
-            graphics.DrawEditableHotspot(centerX1, centerY1, num3, penColor);
+            graphics.DrawEditableHotspot(centerX1, centerY1, hotspotSize, penColor);
             var centerX2 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(editingArc.StartAngle + editingArc.AxisAngle));
             var centerY2 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(editingArc.StartAngle + editingArc.AxisAngle));
-            penColor = status == ArcEditingStatus.StartPoint ? selectedHotspotColor : num2;
-            graphics.DrawEditableHotspot(centerX2, centerY2, num3, penColor);
+            penColor = status == ArcEditingStatus.StartPoint ? selectedHotspotColor : complexHotspotColor;
+            graphics.DrawEditableHotspot(centerX2, centerY2, hotspotSize, penColor);
             var centerX3 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle));
             var centerY3 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle));
-            penColor = status == ArcEditingStatus.EndPoint ? selectedHotspotColor : num2;
-            graphics.DrawEditableHotspot(centerX3, centerY3, num3, penColor);
-            num1 = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
-            var centerX4 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(num1));
-            var centerY4 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(num1));
-            penColor = status == ArcEditingStatus.MidPoint ? selectedHotspotColor : num2;
-            graphics.DrawEditableHotspot(centerX4, centerY4, num3, penColor);
-            num1 = editingArc.SweepAngle < 0f ? editingArc.StartAngle + editingArc.AxisAngle + num4 : editingArc.StartAngle + editingArc.AxisAngle - num4;
-            var centerX5 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(num1));
-            var centerY5 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(num1));
-            penColor = status == ArcEditingStatus.StartAngle ? selectedHotspotColor : num2;
-            num1 = editingArc.SweepAngle < 0f ? num1 + 1.57079637f : num1 - 1.57079637f;
-            graphics.DrawHotspotArrow(centerX5, centerY5, num1, num3, penColor);
-            num1 = editingArc.SweepAngle < 0f ? editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle - num4 : editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle + num4;
-            var centerX6 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(num1));
-            var centerY6 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(num1));
-            penColor = status == ArcEditingStatus.EndAngle ? selectedHotspotColor : num2;
-            num1 = editingArc.SweepAngle < 0f ? num1 - 1.57079637f : num1 + 1.57079637f;
-            graphics.DrawHotspotArrow(centerX6, centerY6, num1, num3, penColor);
-            var num5 = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) * 1.4f + editingArc.MajorLength;
-            num1 = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
-            var centerX7 = (float) (editingArc.CenterPoint.X + num5 * Math.Cos(num1));
-            var centerY7 = (float) (editingArc.CenterPoint.Y + num5 * Math.Sin(num1));
+            penColor = status == ArcEditingStatus.EndPoint ? selectedHotspotColor : complexHotspotColor;
+            graphics.DrawEditableHotspot(centerX3, centerY3, hotspotSize, penColor);
+            angle = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
+            var centerX4 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(angle));
+            var centerY4 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(angle));
+            penColor = status == ArcEditingStatus.MidPoint ? selectedHotspotColor : complexHotspotColor;
+            graphics.DrawEditableHotspot(centerX4, centerY4, hotspotSize, penColor);
+            angle = editingArc.SweepAngle < 0f ? editingArc.StartAngle + editingArc.AxisAngle + offsetAngle : editingArc.StartAngle + editingArc.AxisAngle - offsetAngle;
+            var centerX5 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(angle));
+            var centerY5 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(angle));
+            penColor = status == ArcEditingStatus.StartAngle ? selectedHotspotColor : complexHotspotColor;
+            angle = editingArc.SweepAngle < 0f ? angle + 1.57079637f : angle - 1.57079637f;
+            graphics.DrawHotspotArrow(centerX5, centerY5, angle, hotspotSize, penColor);
+            angle = editingArc.SweepAngle < 0f ? editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle - offsetAngle : editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle + offsetAngle;
+            var centerX6 = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(angle));
+            var centerY6 = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(angle));
+            penColor = status == ArcEditingStatus.EndAngle ? selectedHotspotColor : complexHotspotColor;
+            angle = editingArc.SweepAngle < 0f ? angle - 1.57079637f : angle + 1.57079637f;
+            graphics.DrawHotspotArrow(centerX6, centerY6, angle, hotspotSize, penColor);
+            var radiusArrowDistance = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) * 1.4f + editingArc.MajorLength;
+            angle = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
+            var centerX7 = (float) (editingArc.CenterPoint.X + radiusArrowDistance * Math.Cos(angle));
+            var centerY7 = (float) (editingArc.CenterPoint.Y + radiusArrowDistance * Math.Sin(angle));
             penColor = status == ArcEditingStatus.Radius ? selectedHotspotColor : editableHotspotColor;
-            graphics.DrawHotspotArrow(centerX7, centerY7, num1, num3, penColor);
+            graphics.DrawHotspotArrow(centerX7, centerY7, angle, hotspotSize, penColor);
         }
 
         /// <summary>
@@ -331,8 +331,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static GsiPoint GetCenter(GsiPoint p1, GsiPoint p2, GsiPoint p3)
         {
-            double num1 = 0.0;
-            double num2 = 0.0;
+            double centerX = 0.0;
+            double centerY = 0.0;
             var x1 = (double) p1.X;
             var y1 = (double) p1.Y;
             var x2 = (double) p2.X;
@@ -341,43 +341,43 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             var y3 = (double) p3.Y;
             if (y1 == y2 && y1 == y3 || x1 == x2 && x1 == x3)
                 return null;
-            double num3;
-            double num4;
-            double num5;
-            double num6;
+            double slope1;
+            double slope2;
+            double intercept1;
+            double intercept2;
             // Each branch pairs points whose y values differ, so that no slope divides by zero.
             // When p1 and p2 share a y, the bisectors are built from the p1-p3 and p2-p3 chords
             // instead.
             if (y2 == y1)
             {
-                num3 = (0.0 - (x3 - x1)) / (y3 - y1);
-                num4 = (0.0 - (x2 - x3)) / (y2 - y3);
-                num5 = (y1 + y3) / 2.0 - num3 * (x1 + x3) / 2.0;
-                num6 = (y2 + y3) / 2.0 - num4 * (x2 + x3) / 2.0;
+                slope1 = (0.0 - (x3 - x1)) / (y3 - y1);
+                slope2 = (0.0 - (x2 - x3)) / (y2 - y3);
+                intercept1 = (y1 + y3) / 2.0 - slope1 * (x1 + x3) / 2.0;
+                intercept2 = (y2 + y3) / 2.0 - slope2 * (x2 + x3) / 2.0;
             }
             else if (y2 == y3)
             {
-                num3 = (0.0 - (x2 - x1)) / (y2 - y1);
-                num4 = (0.0 - (x1 - x3)) / (y1 - y3);
-                num5 = (y1 + y2) / 2.0 - num3 * (x1 + x2) / 2.0;
-                num6 = (y1 + y3) / 2.0 - num4 * (x1 + x3) / 2.0;
+                slope1 = (0.0 - (x2 - x1)) / (y2 - y1);
+                slope2 = (0.0 - (x1 - x3)) / (y1 - y3);
+                intercept1 = (y1 + y2) / 2.0 - slope1 * (x1 + x2) / 2.0;
+                intercept2 = (y1 + y3) / 2.0 - slope2 * (x1 + x3) / 2.0;
             }
             else
             {
-                num3 = (0.0 - (x2 - x1)) / (y2 - y1);
-                num4 = (0.0 - (x2 - x3)) / (y2 - y3);
-                num5 = (y1 + y2) / 2.0 - num3 * (x1 + x2) / 2.0;
-                num6 = (y2 + y3) / 2.0 - num4 * (x2 + x3) / 2.0;
+                slope1 = (0.0 - (x2 - x1)) / (y2 - y1);
+                slope2 = (0.0 - (x2 - x3)) / (y2 - y3);
+                intercept1 = (y1 + y2) / 2.0 - slope1 * (x1 + x2) / 2.0;
+                intercept2 = (y2 + y3) / 2.0 - slope2 * (x2 + x3) / 2.0;
             }
             // Equal slopes mean parallel bisectors, which happens when the points are collinear.
             // The division below would then be by zero.
-            if (num3 == num4)
+            if (slope1 == slope2)
                 return null;
-            // Each bisector is y = m*x + b. Setting m3*x + b5 = m4*x + b6 gives x = (b6 - b5) /
-            // (m3 - m4), and y follows by substitution.
-            num1 = (num6 - num5) / (num3 - num4);
-            num2 = (num3 * num6 - num4 * num5) / (num3 - num4);
-            return new GsiPoint((float) num1, (float) num2);
+            // Each bisector is y = slope*x + intercept. Setting the two equal gives x =
+            // (intercept2 - intercept1) / (slope1 - slope2), and y follows by substitution.
+            centerX = (intercept2 - intercept1) / (slope1 - slope2);
+            centerY = (slope1 * intercept2 - slope2 * intercept1) / (slope1 - slope2);
+            return new GsiPoint((float) centerX, (float) centerY);
         }
 
         /// <summary>
@@ -386,22 +386,22 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static float AngleABC(GsiPoint a, GsiPoint b, GsiPoint c)
         {
-            var num1 = b.DistanceTo(c);
-            var num2 = a.DistanceTo(c);
-            var num3 = a.DistanceTo(b);
-            var num4 = 0.0f;
-            if (num1 != 0.0 && num3 != 0.0)
+            var bc = b.DistanceTo(c);
+            var ac = a.DistanceTo(c);
+            var ab = a.DistanceTo(b);
+            var angle = 0.0f;
+            if (bc != 0.0 && ab != 0.0)
             {
-                var num5 = (num1 * num1 + num3 * num3 - num2 * num2) / (2f * num1 * num3);
+                var cosine = (bc * bc + ab * ab - ac * ac) / (2f * bc * ab);
                 // Float rounding can push the cosine slightly outside [-1, 1], and Math.Acos would
                 // then return NaN.
-                if (num5 < -1.0)
-                    num5 = -1f;
-                else if (num5 > 1.0)
-                    num5 = 1f;
-                num4 = (float) Math.Acos(num5);
+                if (cosine < -1.0)
+                    cosine = -1f;
+                else if (cosine > 1.0)
+                    cosine = 1f;
+                angle = (float) Math.Acos(cosine);
             }
-            return num4;
+            return angle;
         }
 
         /// <summary>
@@ -412,34 +412,34 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static bool EditStartPoint(GsiPoint ending, GsiPoint middle, GsiPoint current, ref float centerX, ref float centerY, ref float radius, ref float startAngle, ref float sweepAngle, ref float axisAngle)
         {
-            var flag = false;
+            var fitted = false;
             var center = GetCenter(ending, middle, current);
             if (center != null)
             {
                 var d2 = center.DistanceTo(current);
-                var num3 = (float) Math.Atan2(current.Y - center.Y, current.X - center.X);
+                var direction = (float) Math.Atan2(current.Y - center.Y, current.X - center.X);
                 // Atan2 returns a value in (-PI, PI]. It is shifted into [0, 2PI) before the axis
                 // is removed.
-                var num4 = num3 < 0.0 ? (float) (Math.PI * 2.0 + num3) : num3;
-                var num5 = num4 - axisAngle;
+                var fullTurnDirection = direction < 0.0 ? (float) (Math.PI * 2.0 + direction) : direction;
+                var newStartAngle = fullTurnDirection - axisAngle;
                 // By the inscribed angle theorem, the angle seen at a point on the arc equals PI
                 // minus half the sweep. Example: for a half circle the angle at the midpoint is
                 // PI/2, so the sweep is 2*(PI - PI/2) = PI.
-                var num6 = (float) (2.0 * (Math.PI - AngleABC(current, middle, ending)));
+                var sweep = (float) (2.0 * (Math.PI - AngleABC(current, middle, ending)));
                 // The cross product's sign gives the turning direction through the three points,
                 // and that decides whether the sweep is clockwise or counterclockwise.
-                var num7 = MathUtil.CrossProduct(current, middle, ending) < 0.0 ? -num6 : num6;
-                if (d2 != 0.0 && num7 != 0.0)
+                var signedSweep = MathUtil.CrossProduct(current, middle, ending) < 0.0 ? -sweep : sweep;
+                if (d2 != 0.0 && signedSweep != 0.0)
                 {
-                    flag = true;
+                    fitted = true;
                     centerX = center.X;
                     centerY = center.Y;
                     radius = d2;
-                    startAngle = num5;
-                    sweepAngle = num7;
+                    startAngle = newStartAngle;
+                    sweepAngle = signedSweep;
                 }
             }
-            return flag;
+            return fitted;
         }
 
         /// <summary>
@@ -448,27 +448,27 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static bool EditEndPoint(GsiPoint starting, GsiPoint middle, GsiPoint current, ref float centerX, ref float centerY, ref float radius, ref float startAngle, ref float sweepAngle, ref float axisAngle)
         {
-            var flag = false;
+            var fitted = false;
             var center = GetCenter(starting, middle, current);
             if (center != null)
             {
                 var d2 = center.DistanceTo(current);
-                var num3 = (float) Math.Atan2(starting.Y - center.Y, starting.X - center.X);
-                var num4 = num3 < 0.0 ? (float) (Math.PI * 2.0 + num3) : num3;
-                var num5 = num4 - axisAngle;
-                var num6 = (float) (2.0 * (Math.PI - AngleABC(starting, middle, current)));
-                var num7 = MathUtil.CrossProduct(starting, middle, current) < 0.0 ? -num6 : num6;
-                if (d2 != 0.0 && num7 != 0.0)
+                var direction = (float) Math.Atan2(starting.Y - center.Y, starting.X - center.X);
+                var fullTurnDirection = direction < 0.0 ? (float) (Math.PI * 2.0 + direction) : direction;
+                var newStartAngle = fullTurnDirection - axisAngle;
+                var sweep = (float) (2.0 * (Math.PI - AngleABC(starting, middle, current)));
+                var signedSweep = MathUtil.CrossProduct(starting, middle, current) < 0.0 ? -sweep : sweep;
+                if (d2 != 0.0 && signedSweep != 0.0)
                 {
-                    flag = true;
+                    fitted = true;
                     centerX = center.X;
                     centerY = center.Y;
                     radius = d2;
-                    startAngle = num5;
-                    sweepAngle = num7;
+                    startAngle = newStartAngle;
+                    sweepAngle = signedSweep;
                 }
             }
-            return flag;
+            return fitted;
         }
 
         /// <summary>
@@ -477,27 +477,27 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static bool EditMidPoint(GsiPoint starting, GsiPoint ending, GsiPoint current, ref float centerX, ref float centerY, ref float radius, ref float startAngle, ref float sweepAngle, ref float axisAngle)
         {
-            var flag = false;
+            var fitted = false;
             var center = GetCenter(starting, ending, current);
             if (center != null)
             {
                 var d2 = center.DistanceTo(current);
-                var num3 = (float) Math.Atan2(starting.Y - center.Y, starting.X - center.X);
-                var num4 = num3 < 0.0 ? (float) (Math.PI * 2.0 + num3) : num3;
-                var num5 = num4 - axisAngle;
-                var num6 = (float) (2.0 * (Math.PI - AngleABC(starting, current, ending)));
-                var num7 = MathUtil.CrossProduct(starting, current, ending) < 0.0 ? -num6 : num6;
-                if (d2 != 0.0 && num7 != 0.0)
+                var direction = (float) Math.Atan2(starting.Y - center.Y, starting.X - center.X);
+                var fullTurnDirection = direction < 0.0 ? (float) (Math.PI * 2.0 + direction) : direction;
+                var newStartAngle = fullTurnDirection - axisAngle;
+                var sweep = (float) (2.0 * (Math.PI - AngleABC(starting, current, ending)));
+                var signedSweep = MathUtil.CrossProduct(starting, current, ending) < 0.0 ? -sweep : sweep;
+                if (d2 != 0.0 && signedSweep != 0.0)
                 {
-                    flag = true;
+                    fitted = true;
                     centerX = center.X;
                     centerY = center.Y;
                     radius = d2;
-                    startAngle = num5;
-                    sweepAngle = num7;
+                    startAngle = newStartAngle;
+                    sweepAngle = signedSweep;
                 }
             }
-            return flag;
+            return fitted;
         }
 
         /// <summary>
@@ -509,9 +509,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private bool EditStartAngle(float angle, ref float start, ref float sweep, ref float axisAngle)
         {
-            var flag = false;
-            var num1 = start;
-            var num2 = sweep;
+            var edited = false;
+            var newStart = start;
+            var newSweep = sweep;
             var angle1 = editingArc.CenterPoint.DirectionAngleTo(ending);
             while (angle1 > Math.PI)
                 angle1 = (float) (angle1 - Math.PI * 2.0);
@@ -521,29 +521,29 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 angle = (float) (angle - Math.PI * 2.0);
             while (angle < -Math.PI)
                 angle = (float) (angle + Math.PI * 2.0);
-            if (num2 >= 0.0)
+            if (newSweep >= 0.0)
             {
-                num1 = angle - axisAngle;
-                var num3 = angle1 - axisAngle;
-                while (num1 > num3)
-                    num1 -= 6.2831855f;
-                num2 = num3 - num1;
+                newStart = angle - axisAngle;
+                var endAngle = angle1 - axisAngle;
+                while (newStart > endAngle)
+                    newStart -= 6.2831855f;
+                newSweep = endAngle - newStart;
             }
             else
             {
-                num1 = angle - axisAngle;
-                var num3 = angle1 - axisAngle;
-                while (num1 < num3)
-                    num1 += 6.2831855f;
-                num2 = num3 - num1;
+                newStart = angle - axisAngle;
+                var endAngle = angle1 - axisAngle;
+                while (newStart < endAngle)
+                    newStart += 6.2831855f;
+                newSweep = endAngle - newStart;
             }
-            if (num2 != 0.0)
+            if (newSweep != 0.0)
             {
-                flag = true;
-                start = num1;
-                sweep = num2;
+                edited = true;
+                start = newStart;
+                sweep = newSweep;
             }
-            return flag;
+            return edited;
         }
 
         /// <summary>
@@ -553,32 +553,32 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static bool EditEndAngle(float angle, float startAngle, ref float sweepAngle, ref float axisAngle)
         {
-            var flag = false;
-            var num1 = sweepAngle;
+            var edited = false;
+            var newSweep = sweepAngle;
             while (angle > Math.PI)
                 angle = (float) (angle - Math.PI * 2.0);
             while (angle < -Math.PI)
                 angle = (float) (angle + Math.PI * 2.0);
 
             var angleInZeroTo2Pi = MathUtil.GetAngleInZeroTo2PI(startAngle + axisAngle);
-            if (num1 >= 0.0)
+            if (newSweep >= 0.0)
             {
                 while (angle < angleInZeroTo2Pi)
                     angle += 6.2831855f;
-                num1 = angle - angleInZeroTo2Pi;
+                newSweep = angle - angleInZeroTo2Pi;
             }
             else
             {
                 while (angle > angleInZeroTo2Pi)
                     angle -= 6.2831855f;
-                num1 = angle - angleInZeroTo2Pi;
+                newSweep = angle - angleInZeroTo2Pi;
             }
-            if (num1 != 0.0)
+            if (newSweep != 0.0)
             {
-                flag = true;
-                sweepAngle = num1;
+                edited = true;
+                sweepAngle = newSweep;
             }
-            return flag;
+            return edited;
         }
 
         /// <summary>
@@ -588,15 +588,15 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         /// </summary>
         private static bool CanSupportComplexEditingFunctionalities(GsiShape shape)
         {
-            var flag = true;
+            var supported = true;
             if (shape is GsiEllipticalArc)
             {
                 var sweepAngle = ((GsiEllipticalArc) shape).SweepAngle;
-                var num = 6.2831855f;
-                if (sweepAngle < -num || sweepAngle > num)
-                    flag = false;
+                var fullTurn = 6.2831855f;
+                if (sweepAngle < -fullTurn || sweepAngle > fullTurn)
+                    supported = false;
             }
-            return flag;
+            return supported;
         }
 
         /// <summary>
@@ -619,12 +619,12 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                 var status = ArcEditingStatus.None;
                 foreach (var t in SelectedHotspots)
                     status |= (ArcEditingStatus) t.HotspotId;
-                var flag = false;
+                var edited = false;
                 if ((status & ArcEditingStatus.Center) > ArcEditingStatus.None)
                 {
                     x += dx;
                     y += dy;
-                    flag = true;
+                    edited = true;
                 }
                 else
                 {
@@ -635,29 +635,29 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                     if ((status ^ ArcEditingStatus.StartPoint) == ArcEditingStatus.None)
                     {
                         starting.Move(dx, dy);
-                        flag = EditStartPoint(ending, middle, starting, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
+                        edited = EditStartPoint(ending, middle, starting, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
                     }
                     else if ((status ^ ArcEditingStatus.EndPoint) == ArcEditingStatus.None)
                     {
                         ending.Move(dx, dy);
-                        flag = EditEndPoint(starting, middle, ending, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
+                        edited = EditEndPoint(starting, middle, ending, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
                     }
                     else if ((status ^ ArcEditingStatus.MidPoint) == ArcEditingStatus.None)
                     {
                         middle.Move(dx, dy);
-                        flag = EditMidPoint(starting, ending, middle, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
+                        edited = EditMidPoint(starting, ending, middle, ref x, ref y, ref majorLength, ref startAngle, ref sweepAngle, ref axisAngle);
                     }
                     else if ((status ^ ArcEditingStatus.StartAngle) == ArcEditingStatus.None)
                     {
                         // The start point is dragged by (dx, dy), and its direction from the
                         // center becomes the new start angle.
                         var angle = (float) Math.Atan2(starting.Y + dy - y, starting.X + dx - x);
-                        flag = EditStartAngle(angle, ref startAngle, ref sweepAngle, ref axisAngle);
+                        edited = EditStartAngle(angle, ref startAngle, ref sweepAngle, ref axisAngle);
                     }
                     else if ((status ^ ArcEditingStatus.EndAngle) == ArcEditingStatus.None)
                     {
                         var angle = (float) Math.Atan2(ending.Y + dy - y, ending.X + dx - x);
-                        flag = EditEndAngle(angle, startAngle, ref sweepAngle, ref axisAngle);
+                        edited = EditEndAngle(angle, startAngle, ref sweepAngle, ref axisAngle);
                     }
                     else if ((status ^ ArcEditingStatus.Radius) == ArcEditingStatus.None)
                     {
@@ -665,10 +665,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
                         // becomes the new radius.
                         middle.Move(dx, dy);
                         majorLength = editingArc.CenterPoint.DistanceTo(middle);
-                        flag = true;
+                        edited = true;
                     }
                 }
-                if (flag)
+                if (edited)
                 {
                     // AxisAngle is not written back because none of the edits change it.
                     editingArc.MajorLength = majorLength;
@@ -939,8 +939,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
         public override void DrawMultipleSelectedHotspots(IShapeDraw graphics)
         {
             var selectedHotspotColor = IActionReceiver.Environment.EditingSelectedHotspotColor;
-            var num1 = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize);
-            var num2 = AngleHotspotOffsetAngle();
+            var hotspotSize = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize);
+            var offsetAngle = AngleHotspotOffsetAngle();
             var status = ArcEditingStatus.None;
             for (var index = 0; index < SelectedHotspots.Count; ++index)
                 status |= (ArcEditingStatus) SelectedHotspots[index].HotspotId;
@@ -948,49 +948,49 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
             if ((int) (status & ArcEditingStatus.Center) > 0)
             {
                 point = HotSpotLocation(ArcEditingStatus.Center);
-                graphics.DrawEditableHotspot(point.X, point.Y, num1, selectedHotspotColor);
+                graphics.DrawEditableHotspot(point.X, point.Y, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.StartPoint) > 0)
             {
                 point = HotSpotLocation(ArcEditingStatus.StartPoint);
-                graphics.DrawEditableHotspot(point.X, point.Y, num1, selectedHotspotColor);
+                graphics.DrawEditableHotspot(point.X, point.Y, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.EndPoint) > 0)
             {
                 point = HotSpotLocation(ArcEditingStatus.EndPoint);
-                graphics.DrawEditableHotspot(point.X, point.Y, num1, selectedHotspotColor);
+                graphics.DrawEditableHotspot(point.X, point.Y, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.MidPoint) > 0)
             {
                 point = HotSpotLocation(ArcEditingStatus.MidPoint);
-                graphics.DrawEditableHotspot(point.X, point.Y, num1, selectedHotspotColor);
+                graphics.DrawEditableHotspot(point.X, point.Y, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.StartAngle) > 0)
             {
                 // This repeats the placement from HotSpotLocation so the arrow can also be given a
                 // direction. The arrow is turned a quarter turn from the radial direction,
                 // following the sweep's sign.
-                var startAngle = editingArc.SweepAngle < 0.0 ? editingArc.StartAngle + editingArc.AxisAngle + num2 : editingArc.StartAngle + editingArc.AxisAngle - num2;
+                var startAngle = editingArc.SweepAngle < 0.0 ? editingArc.StartAngle + editingArc.AxisAngle + offsetAngle : editingArc.StartAngle + editingArc.AxisAngle - offsetAngle;
                 var x = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(startAngle));
                 var y = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(startAngle));
                 startAngle = editingArc.SweepAngle < 0.0 ? startAngle + 1.57079637f : startAngle - 1.57079637f;
-                graphics.DrawHotspotArrow(x, y, startAngle, num1, selectedHotspotColor);
+                graphics.DrawHotspotArrow(x, y, startAngle, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.EndAngle) > 0)
             {
-                var endAngle = editingArc.SweepAngle < 0.0 ? editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle - num2 : editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle + num2;
+                var endAngle = editingArc.SweepAngle < 0.0 ? editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle - offsetAngle : editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle + offsetAngle;
                 var x = (float) (editingArc.CenterPoint.X + editingArc.MajorLength * Math.Cos(endAngle));
                 var y = (float) (editingArc.CenterPoint.Y + editingArc.MajorLength * Math.Sin(endAngle));
                 endAngle = editingArc.SweepAngle < 0.0 ? endAngle - 1.57079637f : endAngle + 1.57079637f;
-                graphics.DrawHotspotArrow(x, y, endAngle, num1, selectedHotspotColor);
+                graphics.DrawHotspotArrow(x, y, endAngle, hotspotSize, selectedHotspotColor);
             }
             if ((int) (status & ArcEditingStatus.Radius) <= 0)
                 return;
-            var num3 = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) * 1.4f + editingArc.MajorLength;
-            var num4 = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
-            var centerX = (float) (editingArc.CenterPoint.X + num3 * Math.Cos(num4));
-            var centerY = (float) (editingArc.CenterPoint.Y + num3 * Math.Sin(num4));
-            graphics.DrawHotspotArrow(centerX, centerY, num4, num1, selectedHotspotColor);
+            var radiusArrowDistance = IActionReceiver.DistanceToReal(IActionReceiver.Environment.HotspotPixelSize) * 1.4f + editingArc.MajorLength;
+            var midAngle = editingArc.StartAngle + editingArc.AxisAngle + editingArc.SweepAngle / 2f;
+            var centerX = (float) (editingArc.CenterPoint.X + radiusArrowDistance * Math.Cos(midAngle));
+            var centerY = (float) (editingArc.CenterPoint.Y + radiusArrowDistance * Math.Sin(midAngle));
+            graphics.DrawHotspotArrow(centerX, centerY, midAngle, hotspotSize, selectedHotspotColor);
         }
 
         /// <summary>
