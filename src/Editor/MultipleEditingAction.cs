@@ -104,18 +104,18 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 		private bool ToggleHotspotsAndSetEditingMode(CanvasMouseEventArgs e)
 		{
 			bool result = false;
-			int num = 0;
+			int selectedHotspotCount = 0;
 			for (int i = 0; i < this.actionList.Count; i++)
 			{
 				ShapeEditingAction shapeEditingAction = (ShapeEditingAction)this.actionList[i];
 				// The toggle call comes before "|| result" so that short-circuiting never skips a
 				// shape once an earlier one has reported a hit.
 				result = (shapeEditingAction.ToggleHotspotsSelections(e.X, e.Y) || result);
-				num += shapeEditingAction.SelectedHotspotCount;
+				selectedHotspotCount += shapeEditingAction.SelectedHotspotCount;
 			}
 			// The mode follows the total selection across all shapes, not the last toggle. If a
 			// Shift-click clears the last selected hotspot, editing drops back to None.
-			if (num > 0)
+			if (selectedHotspotCount > 0)
 			{
 				this.editingStatus = MultipleEditingAction.MultipleEditingStatus.MultimodeEditingSelected;
 			}
@@ -229,27 +229,27 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 
 		private float GetNudgeDistance()
 		{
-			float num = this.iActReceiver.Environment.NudgeDistanceInPixels;
+			float nudgePixels = this.iActReceiver.Environment.NudgeDistanceInPixels;
 			// Ctrl makes the step eight times the base and Shift makes it a quarter; Ctrl wins
 			// when both are held. With a 4-pixel base, Ctrl gives 32 pixels and Shift gives 1, and
 			// the result is then converted to real units.
 			if ((Control.ModifierKeys & Keys.Control) != Keys.None)
 			{
-				num *= 8f;
+				nudgePixels *= 8f;
 			}
 			else
 			{
 				if ((Control.ModifierKeys & Keys.Shift) != Keys.None)
 				{
-					num /= 4f;
+					nudgePixels /= 4f;
 				}
 			}
-			return this.iActReceiver.DistanceToReal(num);
+			return this.iActReceiver.DistanceToReal(nudgePixels);
 		}
 
 		private bool Nudge(CanvasKeyEventArgs e)
 		{
-			bool flag = false;
+			bool nudged = false;
 			ActionToken actionToken = null;
 			if (this.iActReceiver.Environment.AllowEditing)
 			{
@@ -264,44 +264,44 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 					{
 						this.NudgeShape(current, dx, 0f, shapeCompositeIndexSearcher, actionToken);
 					}
-					flag = true;
+					nudged = true;
 				}
 				else if (e.KeyCode == Keys.Right)
 				{
-					float dx2 = this.GetNudgeDistance();
+					float dx = this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
-					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher2 = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
-					foreach (GsiShape current2 in this.editingShapeList)
+					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
+					foreach (GsiShape current in this.editingShapeList)
 					{
-						this.NudgeShape(current2, dx2, 0f, shapeCompositeIndexSearcher2, actionToken);
+						this.NudgeShape(current, dx, 0f, shapeCompositeIndexSearcher, actionToken);
 					}
-					flag = true;
+					nudged = true;
 				}
 				else if (e.KeyCode == Keys.Up)
 				{
 					float dy = -this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
-					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher3 = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
-					foreach (GsiShape current3 in this.editingShapeList)
+					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
+					foreach (GsiShape current in this.editingShapeList)
 					{
-						this.NudgeShape(current3, 0f, dy, shapeCompositeIndexSearcher3, actionToken);
+						this.NudgeShape(current, 0f, dy, shapeCompositeIndexSearcher, actionToken);
 					}
-					flag = true;
+					nudged = true;
 				}
 				else if (e.KeyCode == Keys.Down)
 				{
-					float dy2 = this.GetNudgeDistance();
+					float dy = this.GetNudgeDistance();
 					actionToken = this.iActReceiver.UndoRedoStack.IssueNewToken(this.iActReceiver.CanvasId, "Nudge");
-					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher4 = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
-					foreach (GsiShape current4 in this.editingShapeList)
+					ShapeCompositeIndexSearcher shapeCompositeIndexSearcher = new ShapeCompositeIndexSearcher(this.iActReceiver.Document);
+					foreach (GsiShape current in this.editingShapeList)
 					{
-						this.NudgeShape(current4, 0f, dy2, shapeCompositeIndexSearcher4, actionToken);
+						this.NudgeShape(current, 0f, dy, shapeCompositeIndexSearcher, actionToken);
 					}
-					flag = true;
+					nudged = true;
 				}
 				// A nudge token is always returned here, even if no shape moved because all of
 				// them were locked or associative.
-				if (flag)
+				if (nudged)
 				{
 					this.MultipleEditingActionCompleted();
 					this.PerformActionCompleted(new ActionResultEventArgs(false, true));
@@ -310,7 +310,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 					this.iActReceiver.UndoRedoStack.ReturnToken(actionToken);
 				}
 			}
-			return flag;
+			return nudged;
 		}
 
 		private void NudgeShape(GsiShape shape, float dx, float dy, ShapeCompositeIndexSearcher indexFinder, ActionToken token)
@@ -393,8 +393,8 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				// inside the selection-distance box around that spot, so the drawn handle and the
 				// clickable area must stay in sync.
 				float distance = this.iActReceiver.DistanceToReal(this.iActReceiver.Environment.HotspotPixelSize);
-				float num = 2f * distance;
-				float x = this.rotationPoint.X + num;
+				float handleOffset = 2f * distance;
+				float x = this.rotationPoint.X + handleOffset;
 				float y = this.rotationPoint.Y;
 				float distance2 = this.iActReceiver.DistanceToReal(this.iActReceiver.Environment.SelectionPixelDistance);
 				if (new GsiPoint(mouseEventArgs.X, mouseEventArgs.Y).InsideThresholdBox(x, y, distance2))
@@ -429,13 +429,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Editor
 				int color = rotationInProgress ? editingSelectedHotspotColor : editableHotspotColor;
 				// The arc spans from -3π/8 to 3π/8 around the handle's centre, with the arrow at
 				// π/2 at the arc's right end.
-				float num = 3.14159274f;
-				float num2 = 2f * distance;
+				float pi = (float)Math.PI;
+				float handleOffset = 2f * distance;
 				graphics.SetDrawingColor(editingShapeColor);
 				graphics.DrawEditableHotspot(this.rotationPoint.X, this.rotationPoint.Y, distance / 2f, color);
-				graphics.DrawEllipticalArc(this.rotationPoint.X, this.rotationPoint.Y, num2, 1f, 0f, -3f * num / 8f, 3f * num / 8f);
-				float rotationAngle = num / 2f;
-				float x = this.rotationPoint.X + num2;
+				graphics.DrawEllipticalArc(this.rotationPoint.X, this.rotationPoint.Y, handleOffset, 1f, 0f, -3f * pi / 8f, 3f * pi / 8f);
+				float rotationAngle = pi / 2f;
+				float x = this.rotationPoint.X + handleOffset;
 				float y = this.rotationPoint.Y;
 				graphics.DrawHotspotArrow(x, y, rotationAngle, 3f * distance / 4f, color);
 				if (rotationInProgress && this.rotationAction != null)
