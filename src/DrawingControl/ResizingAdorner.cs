@@ -370,7 +370,6 @@ namespace ZalmeFen.Controls.ControlCanvas.DrawingControl
             foreach (var item in reportItemImages)
             {
                 var adorner = item.Value;
-                UIElement AdornedElement = adorner;
 
                 if (adorner.ReportItem.ItemType == DrawingReportItem.Circle)
                 {

@@ -272,8 +272,6 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
         /// </summary>
         bool SearchToSelection(GsiRectangle rect, IList<GsiShape> currentlySelectedShapeList, bool selectOnlyIndeRectangle)
         {
-            var result = true;
-
             if (selectOnlyIndeRectangle)
             {
                 return SearchToSelectionOnlyInsideShapes(rect, currentlySelectedShapeList);
