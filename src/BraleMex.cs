@@ -579,7 +579,13 @@ namespace ZalmeFen.Controls.ControlCanvas
             set
             {
                 if (value != null)
+                {
+                    // The change handler moves to the new object, whose selection rules apply at once.
+                    environment.EnvironmentChanged -= CanvasEnviromentChanged;
                     environment = value;
+                    environment.EnvironmentChanged += CanvasEnviromentChanged;
+                    OnCanvasEnvironmentChanged();
+                }
             }
         }
 
@@ -597,11 +603,16 @@ namespace ZalmeFen.Controls.ControlCanvas
             set
             {
                 // The viewer gets the document first. The undo target and the index searcher are
-                // then rebuilt for the new document, since both hold the old one.
+                // then rebuilt for the new document, since both hold the old one; the selection
+                // and the masks, which name the old document's shapes, are emptied.
                 oglCanvas.Document = value;
                 shapeDocument = value;
                 undoRedoTargetDocumentId = undoRedoStack.RegisterTarget(shapeDocument);
                 compositeIndexSearcher = new ShapeCompositeIndexSearcher(shapeDocument);
+                // During construction there is no selection yet.
+                if (selectedShapeList != null)
+                    ClearSelectedShapes();
+                layerMaskedShapesList.Clear();
             }
         }
 
@@ -844,7 +855,7 @@ namespace ZalmeFen.Controls.ControlCanvas
             {
                 ZoomUsingMouseWheel(wheelArgs);
             }
-            OnMouseUp(e);
+            OnMouseWheel(e);
 
             InvalidateIfNeeded();
             SetActionCursor();
@@ -1288,9 +1299,9 @@ namespace ZalmeFen.Controls.ControlCanvas
         {
             oglCanvas.DrawImage(new GsiImage()
             {
-                Location = new GsiPoint() { X = 0, Y = 0 },
-                ImageWidth = this.ClientSize.Width,
-                ImageHeight = this.ClientSize.Height,
+                Location = new GsiPoint() { X = x, Y = y },
+                ImageWidth = mp.Width,
+                ImageHeight = mp.Height,
                 ImageData = mp
             }
             );
@@ -2012,11 +2023,12 @@ namespace ZalmeFen.Controls.ControlCanvas
             TerminateCurrentActions();
 
             // A hidden file is overwritten with OpenOrCreate, since Create fails on hidden files.
-            // OpenOrCreate does not truncate, so bytes past the new content's end remain.
+            // OpenOrCreate does not truncate, so the old content is cut off first.
             if ((new FileInfo(fileName).Attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
             {
                 using (FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate))
                 {
+                    fs.SetLength(0);
                     using (BinaryWriter bw = new BinaryWriter(fs))
                     {
                         shapeDocument.Serialize(bw);

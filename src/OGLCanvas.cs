@@ -544,12 +544,12 @@ namespace ZalmeFen.Controls.ControlCanvas
         /// in textureList, so ClearOther and DrawMark never drop them.
         /// </summary>
         private List<Texture> videoTextureList = new List<Texture>();
-        private static uint lists;
+        private uint lists;
         /// <summary>
-        /// Static, so the font display lists are built once for the whole process, with the device
-        /// context of whichever canvas draws text first.
+        /// Each canvas builds its own font display lists, once, in its own rendering context,
+        /// since the contexts do not share lists.
         /// </summary>
-        static int isFirstCall = 1;
+        int isFirstCall = 1;
         /// <summary>
         /// Only character codes 0 to 127 get a display list; DrawStr calls lists + code, so
         /// characters must stay in this range.
@@ -565,6 +565,8 @@ namespace ZalmeFen.Controls.ControlCanvas
 
         // Used in conjunction with a custom Stabilizer control
         private byte[] snapShotBuffer;
+        private int snapShotWidth;
+        private int snapShotHeight;
 
         private uint readingPixelFormat;
 
@@ -943,7 +945,20 @@ namespace ZalmeFen.Controls.ControlCanvas
         public void ClearOther()
         {
             _shapes.Clear();
+            DeleteCachedTextures();
+        }
+
+        /// <summary>
+        /// Deletes the cached image textures in this canvas's context before dropping them, so a
+        /// rebuild does not leave the old ones behind in GL.
+        /// </summary>
+        private void DeleteCachedTextures()
+        {
+            BeginGLCommands();
+            foreach (var texture in textureList)
+                OglNativeMethods.glDeleteTextures(1, new[] { texture.TextureId });
             textureList.Clear();
+            EndGLCommands();
         }
 
         /// <summary>
@@ -1000,7 +1015,7 @@ namespace ZalmeFen.Controls.ControlCanvas
                 _shapes.Add(new GsiLine { StartPoint = new GsiPoint(xMin, y), EndPoint = new GsiPoint(xMax, y), Thickness= thinkness,Color=GsiColor.Red });
                 _shapes.Add(new GsiLine { StartPoint = new GsiPoint(x, yMin), EndPoint = new GsiPoint(x, yMax), Thickness= thinkness, Color=GsiColor.Red });
                 // 清缓存
-                textureList.Clear();
+                DeleteCachedTextures();
             }
             catch (Exception exc)
             {
@@ -1040,7 +1055,7 @@ namespace ZalmeFen.Controls.ControlCanvas
             _shapes.Add(gsiText);
             // Same as DrawMark: the text becomes part of the image texture, so the cache is
             // dropped.
-            textureList.Clear();
+            DeleteCachedTextures();
         }
 
         public void DrawRotateRect(float centerX, float centerY, int width, int height, float angle)
@@ -2149,7 +2164,7 @@ namespace ZalmeFen.Controls.ControlCanvas
         {
             try
             {
-                if (vertices.Length <= 7)
+                if (vertices.Length < 4)
                     return;
 
                 float[] tempCoordinates;
@@ -2630,7 +2645,7 @@ namespace ZalmeFen.Controls.ControlCanvas
         }
 
         /// <summary>
-        /// Draws str at the current raster position using the shared bitmap-font display lists.
+        /// Draws str at the current raster position using this canvas's bitmap-font display lists.
         /// </summary>
         private void DrawStr(string str, int color)
         {
@@ -2639,8 +2654,7 @@ namespace ZalmeFen.Controls.ControlCanvas
                 if (isFirstCall == 1)
                 {
                     isFirstCall = 0;
-                    // The lists are built from the hDC of the first canvas that draws text, and
-                    // every canvas then reuses them.
+                    // The lists are built from this canvas's hDC the first time it draws text.
                     lists = OglNativeMethods.glGenLists(max_char);
                     OglNativeMethods.wglUseFontBitmaps(hDC, 0, max_char, (int)lists);
                 }
@@ -3058,16 +3072,17 @@ namespace ZalmeFen.Controls.ControlCanvas
             {
                 if (snapShotBuffer != null)
                 {
-                    // The raster position is nudged 1/20 pixel inside the bottom-left corner. A
-                    // raster position exactly on the clip edge can be rejected, and then
-                    // glDrawPixels draws nothing.
+                    // The raster position is nudged 1/20 pixel inside the bottom-left corner, where
+                    // glDrawPixels starts its rows as glReadPixels did; real Y grows downward, so
+                    // that corner is at ClippingRectangleTop. A raster position exactly on the clip
+                    // edge can be rejected, and then glDrawPixels draws nothing.
                     var positionOffset = DistanceToReal(1) / 20;
                     // Antialiasing is turned off for the pixel copy and restored afterwards.
                     OglNativeMethods.DisableAntialias();
                     OglNativeMethods.glRasterPos2f(iShapeDraw.ClippingRectangleLeft + positionOffset,
-                        iShapeDraw.ClippingRectangleBottom + positionOffset);
+                        iShapeDraw.ClippingRectangleTop - positionOffset);
                     fixed (byte* ptr = snapShotBuffer)
-                        OglNativeMethods.glDrawPixels(ClientRectangle.Width, ClientRectangle.Height,
+                        OglNativeMethods.glDrawPixels(snapShotWidth, snapShotHeight,
                             readingPixelFormat, GlNativeMethods.GL_UNSIGNED_BYTE, ptr);
                     SetAntialiasParameters();
                 }
@@ -3132,6 +3147,8 @@ namespace ZalmeFen.Controls.ControlCanvas
                 fixed (byte* ptr = snapShotBuffer)
                 {
                     OglNativeMethods.glReadPixels(0, 0, width, height, readingPixelFormat, type, ptr);
+                    snapShotWidth = width;
+                    snapShotHeight = height;
 
                     errCode = OglNativeMethods.glGetError();
                     if (errCode != GlNativeMethods.GL_NO_ERROR)
@@ -3400,23 +3417,33 @@ namespace ZalmeFen.Controls.ControlCanvas
 
         /// <summary>
         /// Creates the log folder and file if needed. Every call opens the file for writing from
-        /// the start.
+        /// the start. A log that cannot be written is skipped, so the callers' catch handlers
+        /// still swallow their errors.
         /// </summary>
         private static void WriteLog(string message)
         {
-            var directory = Path.GetDirectoryName(file);
-            if (!Directory.Exists(directory))
-                Directory.CreateDirectory(directory);
-            if (!File.Exists(file))
+            try
             {
-                using (File.Create(file))
+                var directory = Path.GetDirectoryName(file);
+                if (!Directory.Exists(directory))
+                    Directory.CreateDirectory(directory);
+                if (!File.Exists(file))
                 {
+                    using (File.Create(file))
+                    {
+                    }
+                }
+
+                using (var sw = new StreamWriter(file))
+                {
+                    sw.WriteLine(message);
                 }
             }
-
-            using (var sw = new StreamWriter(file))
+            catch (IOException)
             {
-                sw.WriteLine(message);
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
         }
 

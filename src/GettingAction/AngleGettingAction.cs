@@ -617,6 +617,7 @@ namespace ZalmeFen.Controls.ControlCanvas.GettingAction
             endPointGetting.AcquiredPoint.Copy(angleEndDirectionPoint);
             endPoint = endPointGetting.AcquiredPoint.Clone2D();
             acquiredAngle = GetAngle(refPoint, directionPoint, endPoint);
+            iActReceiver.PushAction(endPointGetting);
             endPointGetting.Initialize(iActReceiver, refPoint);
             endPointGetting.ActionCompleted += new EventHandler<ActionResultEventArgs>(endPointGetting_ActionCompleted);
             currentState = AngleGettingStatus.EndPoint;

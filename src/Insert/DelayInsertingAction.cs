@@ -33,8 +33,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Insert
                 return;
             }
 
-            // The marker gets no position from the acquired point here; only the preview uses it.
+            // The marker is placed at the acquired point, as the preview is.
             GsiDelay delay = ShapeFactory.CreateShape(GsiShapeType.Delay) as GsiDelay;
+            delay.StartPoint = pointGettingAction.AcquiredPoint.Clone();
+            delay.EndPoint = pointGettingAction.AcquiredPoint.Clone();
 
             // The add is wrapped in a token so undo removes the marker as one "delay Insert" step.
             ActionToken token = iActReceiver.UndoRedoStack.IssueNewToken(iActReceiver.CanvasId, "delay Insert");

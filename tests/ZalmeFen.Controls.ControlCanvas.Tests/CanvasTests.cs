@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using Gsi.Framework;
 using Gsi.Framework.Shapes;
 using Xunit;
 using ZalmeFen.Controls.ControlCanvas.Interface;
@@ -28,18 +29,49 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         [Fact]
         public void SavedDocumentOpensWithTheSameShapes()
         {
-            string file = Path.GetTempFileName();
+            // A hidden file (a dot name under Mono) that held a longer document is overwritten in full.
+            string file = Path.Combine(Path.GetTempPath(), "." + Path.GetRandomFileName());
             using (var host = new CanvasHost())
             {
                 GsiLine line = host.AddLine(10, 20, 300, 200);
+                GsiLine other = host.AddLine(10, 250, 300, 250);
                 host.Canvas.SaveDocument(file);
+                long longer = new FileInfo(file).Length;
+                host.Canvas.DeleteShapes(other);
+                host.Canvas.SaveDocument(file);
+                Assert.True(new FileInfo(file).Length < longer);
+
+                // The selection and the masks of the old document do not carry over.
+                host.Canvas.AddToSelectedShapes(line);
+                host.Canvas.AddToMaskedShapes(new[] { line });
                 host.Canvas.Document = new ShapeDocument();
                 host.Canvas.OpenDocument(file);
                 GsiLine opened = host.Canvas.Document.OfType<GsiLine>().Single();
                 Assert.Equal(new[] { line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y },
                     new[] { opened.StartPoint.X, opened.StartPoint.Y, opened.EndPoint.X, opened.EndPoint.Y });
+                Assert.Empty(host.Canvas.SelectedShapes);
+                Bitmap shot = host.Snapshot();
+                Assert.Contains(Enumerable.Range(100, 10), x => shot.GetPixel(x, 20 + (x - 10) * 180 / 290) != shot.GetPixel(1, 1));
             }
             File.Delete(file);
+        }
+
+        [Fact]
+        public void TextShapesAreDrawnInEveryCanvas()
+        {
+            using (var first = new CanvasHost())
+            using (var second = new CanvasHost())
+            {
+                foreach (CanvasHost host in new[] { first, second })
+                {
+                    var text = new GsiSimpleText { TextString = "WWWW", TextHeight = 20, Color = GsiColor.Red };
+                    text.SetLocation(new GsiPoint(100, 100));
+                    host.Canvas.AddNewShapes(text);
+                    Bitmap shot = host.Snapshot();
+                    Color background = shot.GetPixel(1, 1);
+                    Assert.Contains(Enumerable.Range(90, 40), x => Enumerable.Range(80, 40).Any(y => shot.GetPixel(x, y) != background));
+                }
+            }
         }
 
         [Fact]

@@ -166,7 +166,9 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
-                Insert<GsiDelay>(host, InsertingAction.Delay, new Point(100, 100));
+                GsiDelay delay = Insert<GsiDelay>(host, InsertingAction.Delay, new Point(100, 100));
+                GsiPoint at = Real(host, new Point(100, 100));
+                Assert.Equal(new[] { at.X, at.Y, at.X, at.Y }, new[] { delay.StartPoint.X, delay.StartPoint.Y, delay.EndPoint.X, delay.EndPoint.Y });
             }
         }
 
@@ -224,6 +226,17 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 var layer = new GsiLayer { LayerFlag = GsiLayerFlag.Hidden };
                 host.Canvas.Document.LayerList.Add(layer);
                 layer.AddShapes(new GsiShape[] { new GsiPolyline { Closed = true, Vertices = { Real(host, new Point(100, 250)), Real(host, new Point(300, 250)), Real(host, new Point(300, 350)) } } });
+                host.Click(new Point(250, 300));
+                Assert.Empty(host.Canvas.SelectedShapes);
+                layer.LayerFlag = GsiLayerFlag.None;
+                host.Click(new Point(250, 300));
+                Assert.Single(host.Canvas.SelectedShapes);
+
+                // The rules follow an environment object given later: inside clicks turned off there end.
+                var environment = new CanvasEnvironmentVariables { SelectionMethod = host.Canvas.Environment.SelectionMethod };
+                host.Canvas.Environment = environment;
+                environment.SelectionMethod &= ~CanvasSelectionMethods.ClickInsideTheShape;
+                host.Click(new Point(200, 200));
                 host.Click(new Point(250, 300));
                 Assert.Empty(host.Canvas.SelectedShapes);
             }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Gsi.Framework;
 using Gsi.Framework.Shapes;
@@ -176,9 +177,13 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             using (var host = new CanvasHost())
             {
                 var cursor = new Point(300, 200);
+                int wheels = 0, ups = 0;
+                host.Canvas.MouseWheel += (s, e) => wheels++;
+                host.Canvas.MouseUp += (s, e) => ups++;
                 GsiPoint before = host.Canvas.ToReal(cursor.X, cursor.Y);
                 host.Wheel(cursor, 120);
                 GsiPoint after = host.Canvas.ToReal(cursor.X, cursor.Y);
+                Assert.Equal(new[] { 1, 0 }, new[] { wheels, ups });
                 Assert.Equal(host.Canvas.Environment.ZoomInOrOutStep, host.Canvas.ZoomFactor, 3);
                 Near(before.X, after.X, 0.01f);
                 Near(before.Y, after.Y, 0.01f);
@@ -304,6 +309,14 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 host.Click(new Point(200, 250));
                 Assert.Equal(1, completed());
                 Near((float)Math.PI / 2, action.AcquiredAngle, 0.001f);
+
+                // Given the reference, start and end points and a validator, one click gives the angle.
+                AngleGettingAction seeded = host.Canvas.CreateAngleGettingAction();
+                completed = Run(host, seeded, a => a.Initialize(host.Canvas, new GsiPoint(200, 150), new GsiPoint(300, 150), new GsiPoint(200, 250),
+                    (s, e) => e.AngleIsValid = true));
+                host.Click(new Point(100, 150));
+                Assert.Equal(1, completed());
+                Near((float)Math.PI, seeded.AcquiredAngle, 0.001f);
             }
         }
 
@@ -334,6 +347,10 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
         {
             using (var host = new CanvasHost())
             {
+                // Overlays are drawn into the image textures; each change makes new ones and deletes the old.
+                host.Canvas.AddNewShapes(new GsiImage { Location = new GsiPoint(0, 280), ImageWidth = 20, ImageHeight = 20, ImageData = new Bitmap(8, 8) });
+                host.Snapshot();
+                int textures = LiveTextures();
                 host.Canvas.DrawMark(100, 100, 20, 2);
                 host.Canvas.DrawString(250, 60, "MARK", "Arial", FontStyle.Regular, 30);
                 host.Canvas.DrawRect(100, 220, 60, 40, 0);
@@ -343,6 +360,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 Assert.Contains(Enumerable.Range(250, 25), x => Drawn(shot, x, 54));
                 Assert.True(Drawn(shot, 100, 200), "rectangle");
                 Assert.True(Drawn(shot, 330, 200), "centre line");
+                Assert.Equal(textures, LiveTextures());
                 host.Canvas.DeleteOtherShapes();
                 shot = host.Snapshot();
                 Assert.False(Drawn(shot, 100, 90), "mark");
@@ -351,16 +369,38 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             }
         }
 
+        [DllImport("libGL.so.1")]
+        private static extern byte glIsTexture(uint texture);
+
+        /// <summary>Texture names 1 to 32 in the current GL context, the last canvas drawn.</summary>
+        private static int LiveTextures()
+        {
+            return Enumerable.Range(1, 32).Count(id => glIsTexture((uint)id) != 0);
+        }
+
         [Fact]
         public void Save2PictureWritesTheGivenArea()
         {
             string file = Path.GetTempFileName() + ".png";
+            string log = Path.Combine(Path.GetTempPath(), "OGLCanvas.txt");
             using (var host = new CanvasHost())
             {
                 AddLine(host, 0, 150, 400, 150);
                 host.Snapshot();
                 // GL rows count from the bottom: rows 140..159 from the bottom hold the line 10 rows down.
                 host.Canvas.Save2Picture(100, 140, 50, 20, file);
+
+                // A save that fails is logged and swallowed, even where the log cannot be written.
+                File.Delete(log);
+                Directory.CreateDirectory(log);
+                try
+                {
+                    host.Canvas.Save2Picture(0, 0, 10, 10, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "missing.png"));
+                }
+                finally
+                {
+                    Directory.Delete(log);
+                }
             }
 
             using (var picture = new Bitmap(file))
@@ -387,6 +427,58 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
                 Assert.Same(host.Canvas, shape.Editor.Receiver);
                 host.Move(new Point(310, 210));
                 Assert.True(shape.Editor.Moves > 0);
+            }
+        }
+
+        [Fact]
+        public void StoredShapeLayersImageIsDrawnBackAfterTheViewGrows()
+        {
+            using (var host = new CanvasHost())
+            {
+                var view = (OGLCanvas)host.View;
+                AddLine(host, 50, 150, 350, 150);
+                host.Snapshot();
+                view.StoreShapeLayersImage();
+                host.Canvas.Document = new ShapeDocument();
+                host.Form.ClientSize = new Size(500, 300);
+                // The X server resizes the window a moment later.
+                for (int i = 0; i < 10; i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    host.Pump();
+                }
+
+                host.Canvas.AddCustomShape(new SquareShape(g => view.DrawStoredShapeLayersImage()));
+                Bitmap shot = host.Snapshot();
+                Assert.True(Drawn(shot, 200, 150));
+                Assert.False(Drawn(shot, 200, 120));
+                Assert.False(Drawn(shot, 450, 150));
+            }
+        }
+
+        [Fact]
+        public void DrawingCallsDrawWhereTheyAreGiven()
+        {
+            using (var host = new CanvasHost())
+            {
+                var bitmap = new Bitmap(20, 20);
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.White);
+                }
+
+                host.Canvas.AddCustomShape(new SquareShape(g =>
+                {
+                    g.SetDrawingColor(GsiColor.Red);
+                    g.DrawPolyline(false, 50f, 100f, 150f, 100f);
+                    g.DrawPolyline(false, 50f, 200f, 150f, 200f, 150f, 250f);
+                    host.Canvas.DrawBitmap(bitmap, 300, 200);
+                }));
+                Bitmap shot = host.Snapshot();
+                Assert.True(Drawn(shot, 100, 100), "two-point polyline");
+                Assert.True(Drawn(shot, 150, 230), "three-point polyline");
+                Assert.True(Drawn(shot, 310, 210), "bitmap");
+                Assert.False(Drawn(shot, 100, 50), "bitmap at the origin");
             }
         }
 
@@ -470,11 +562,24 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             }
         }
 
-        /// <summary>A 40 x 40 square around (300, 200) that edits itself with a recording action.</summary>
+        /// <summary>
+        /// A 40 x 40 square around (300, 200), drawn on top of the shapes unless another drawing is given,
+        /// that edits itself with a recording action.
+        /// </summary>
         private sealed class SquareShape : ICustomShape
         {
             public readonly RecordingAction Editor = new RecordingAction();
             public int Draws;
+            private readonly Action<IShapeDraw> draw;
+
+            public SquareShape(Action<IShapeDraw> draw = null)
+            {
+                this.draw = draw ?? (graphics =>
+                {
+                    graphics.SetDrawingColor(GsiColor.Green);
+                    graphics.FillRectangle(280, 180, 320, 220);
+                });
+            }
 
             public void Initialize(IActionReceiver actReceiver)
             {
@@ -483,8 +588,7 @@ namespace ZalmeFen.Controls.ControlCanvas.Tests
             public void DrawOnTopOfShapes(IShapeDraw graphics)
             {
                 Draws++;
-                graphics.SetDrawingColor(GsiColor.Green);
-                graphics.FillRectangle(280, 180, 320, 220);
+                draw(graphics);
             }
 
             public void DrawOnTopOfSnapping(IShapeDraw graphics)
